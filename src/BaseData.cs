@@ -19,6 +19,7 @@ public class CommonData
     public enum Layer
     {
         Default = 0,        //默认
+        UI = 5,
         Trigger = 9,        //触发区
         Hide = 10,          //隐藏层，弹道碰撞
     }

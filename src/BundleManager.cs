@@ -1000,11 +1000,11 @@ public class BundleManager : FrameworkManager<BundleManager>
             scene = Utils.GetNameByPath(path);
             if (add == false)
             {
-                m_SceneAsync = SceneManager.LoadSceneAsync(scene);
+                m_SceneAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene);
             }
             else
             {
-                m_SceneAsync = SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+                m_SceneAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
             }
             yield return m_SceneAsync;
             yield break;
@@ -1019,11 +1019,11 @@ public class BundleManager : FrameworkManager<BundleManager>
             string scene = Utils.GetNameByPath(path);
             if (add == false)
             {
-                m_SceneAsync = SceneManager.LoadSceneAsync(scene);
+                m_SceneAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene);
             }
             else
             {
-                m_SceneAsync = SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+                m_SceneAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
             }
             yield return m_SceneAsync;
         }

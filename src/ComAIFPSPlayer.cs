@@ -74,7 +74,7 @@ public class ComAIFPSPlayer : ComAIUnit
         {
             GameEditor.MapXmlUnitNode node = GameUnit.actionSequence.nodes[GameUnit.nodeIndex];
             FSM.FSMAIFpsPlayer.FpsPlayerState state = FSM.FSMAIFpsPlayer.FpsPlayerState.Empty;
-            if (node.type == GameEditor.UnitNodeType.Move || node.type == GameEditor.UnitNodeType.Rotation)
+            if (node.type == GameEditor.UnitNodeType.Position || node.type == GameEditor.UnitNodeType.Rotation)
             {
                 state = FSM.FSMAIFpsPlayer.FpsPlayerState.Move;
             }

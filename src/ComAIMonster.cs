@@ -200,8 +200,8 @@ public class ComAIMonster : ComAIUnit
                 GameUnit.threatId = go.id;
             }
         }
-        // Loop and Single sequences stop on any damage; ForceLoop keeps running.
-        if (GameUnit.actionSequence.sequenceType == GameEditor.UnitSequenceType.Loop || GameUnit.actionSequence.sequenceType == GameEditor.UnitSequenceType.Single)
+        // Loop and Once sequences stop on any damage; ForceLoop keeps running.
+        if (GameUnit.actionSequence.sequenceType == GameEditor.UnitSequenceType.Loop || GameUnit.actionSequence.sequenceType == GameEditor.UnitSequenceType.Once)
         {
             GameUnit.isSequence = false;
         }
@@ -298,7 +298,7 @@ public class ComAIMonster : ComAIUnit
         {
             GameEditor.MapXmlUnitNode node = GameUnit.actionSequence.nodes[GameUnit.nodeIndex];
             FSM.FSMAIMonster.MonsterState state = FSM.FSMAIMonster.MonsterState.Empty;
-            if (node.type == GameEditor.UnitNodeType.Move || node.type == GameEditor.UnitNodeType.Rotation)
+            if (node.type == GameEditor.UnitNodeType.Position || node.type == GameEditor.UnitNodeType.Rotation)
             {
                 state = FSM.FSMAIMonster.MonsterState.Move;
             }

@@ -400,7 +400,7 @@ public class FPSControlPanel : BasePanel
 			}
 			BaseWindow<StoryWindow>.Instance.PlayStory(0);
 		}
-		else if (CommonData.isResult && MapManager.NetType == MapNetType.NONE)
+		else if (CommonData.isResult && MapManager.NetType == GameEditor.NetType.Offline)
 		{
 			AttackHandler(false);
 			if (!CommonData.isVictory)

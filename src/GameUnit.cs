@@ -489,7 +489,7 @@ public class GameUnit : MonoBehaviour
 		return null;
 	}
 
-	public void PlayState(AnimationType type, bool isLoop, AnimationDelegate trigger, AnimationDelegate end)
+	public void PlayState(AnimationType type, bool isLoop = true, AnimationDelegate trigger = null, AnimationDelegate end = null)
 	{
 		this.m_IsPlay = false;
 		if (this.m_AnimationItemList != null)

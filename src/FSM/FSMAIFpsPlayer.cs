@@ -291,7 +291,7 @@ namespace FSM
     }
 
     /// <summary>
-    /// Move state for scripted MoveTo and Rotation nodes. The unit is given targets every tick, and
+    /// Move state for scripted Position and Rotation nodes. The unit is given targets every tick, and
     /// the node advances once the position or angle is within tolerance.
     /// </summary>
     public class FPSPlayerStateMove : FSMState
@@ -304,7 +304,7 @@ namespace FSM
         public override void Enter(object owner, object[] args)
         {
             ComAIFPSPlayer ai = owner as ComAIFPSPlayer;
-            if (ai.GetNode().type == GameEditor.UnitNodeType.MoveTo)
+            if (ai.GetNode().type == GameEditor.UnitNodeType.Position)
             {
                 ai.GameUnit.isMove = true;
             }
@@ -326,10 +326,10 @@ namespace FSM
             bool isCanNext = false;
             if (ai.GameUnit.isSequence)
             {
-                // For both MoveTo and Rotation the node value is a vector string: a position for
-                // MoveTo, Euler angles for Rotation.
+                // For both Position and Rotation the node value is a vector string: a position for
+                // Position, Euler angles for Rotation.
                 vTarget = GameUtils.GetVector3FromString(ai.GetNode().value);
-                if (ai.GetNode().type == GameEditor.UnitNodeType.MoveTo)
+                if (ai.GetNode().type == GameEditor.UnitNodeType.Position)
                 {
                     ai.GameUnit.movePos = vTarget;
                     if (ai.GameUnit.moveType == GameEditor.UnitMoveType.Line)
@@ -341,9 +341,9 @@ namespace FSM
                     }
                     else
                     {
-                        // XZPlane compares only the horizontal distance, so a height difference
+                        // Surface compares only the horizontal distance, so a height difference
                         // does not stop arrival.
-                        if (ai.GameUnit.moveType == GameEditor.UnitMoveType.XZPlane)
+                        if (ai.GameUnit.moveType == GameEditor.UnitMoveType.Surface)
                         {
                             UnityEngine.Vector2 v2Current = new UnityEngine.Vector2(ai.GameUnit.gameObject.transform.position.x, ai.GameUnit.gameObject.transform.position.z);
                             UnityEngine.Vector2 v2Target = new UnityEngine.Vector2(vTarget.x, vTarget.z);
@@ -362,7 +362,7 @@ namespace FSM
                     }
                     if (!isCanNext)
                     {
-                        if (ai.GameUnit.moveType == GameEditor.UnitMoveType.XZPlane)
+                        if (ai.GameUnit.moveType == GameEditor.UnitMoveType.Surface)
                         {
                             ai.GameUnit.targetPos = vTarget;
                             // With synced move and rotate, the surface point is taken along the

@@ -513,12 +513,12 @@ namespace FSM
                         }
                         break;
                     case GameEditor.UnitNodeType.WaitRangeTrigger:
-                        // The value is a radius. The node advances as soon as any live FpsPlayer
+                        // The value is a radius. The node advances as soon as any live Player
                         // unit is within that distance in full 3D.
                         float range1 = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            if (item.Value.IsLive() && item.Value.unitType == GameUnit.UnitType.FpsPlayer &&
+                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
                             UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= range1)
                             {
                                 ai.PlayNode();
@@ -530,7 +530,7 @@ namespace FSM
                         range = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            if (item.Value.IsLive() && item.Value.unitType == GameUnit.UnitType.FpsPlayer &&
+                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
                             UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= range)
                             {
                                 ai.PlayNode();
@@ -542,11 +542,11 @@ namespace FSM
                         range = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            // Only the first live FpsPlayer found is counted, because of the break
+                            // Only the first live Player found is counted, because of the break
                             // below. The node advances when that unit is at or beyond the range.
-                            // With no live FpsPlayer both counts stay 0, and 0 >= 0 advances at
+                            // With no live Player both counts stay 0, and 0 >= 0 advances at
                             // once.
-                            if (item.Value.IsLive() && item.Value.unitType == GameUnit.UnitType.FpsPlayer)
+                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player)
                             {
                                 peopleCount += 1;
                                 if (UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) >= range)

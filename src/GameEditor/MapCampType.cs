@@ -8,5 +8,7 @@ namespace GameEditor
         None = 0,
         Team = 1,
         All = 2,
+        PVE = 3,
+        Free = 4,
     }
 }

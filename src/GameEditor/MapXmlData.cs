@@ -121,7 +121,7 @@ namespace GameEditor
         /// </summary>
         [Header("<条件类型>")]
         [Tooltip("自定义")]
-        [XmlEnum("conditionType")]
+        [XmlAttribute("conditionType")]
         public UnitConditionType conditionType;
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace GameEditor
         /// </summary>
         [Header("<快速开始节点>")]
         [Tooltip("编辑模式下有效，方便快速调试")]
-        [XmlEnum("startIndex")]
+        [XmlAttribute("startIndex")]
         public int startIndex;
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace GameEditor
         /// </summary>
         [Header("<注释>")]
         [Tooltip("注释")]
-        [XmlEnum("tag")]
+        [XmlAttribute("tag")]
         public string tag;
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace GameEditor
         /// </summary>
         [Header("<队列类型>")]
         [Tooltip("执行一次或者循环，强制和非强制的区别")]
-        [XmlEnum("sequenceType")]
+        [XmlAttribute("sequenceType")]
         public UnitSequenceType sequenceType;
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace GameEditor
         /// </summary>
         [Header("<节点类型>")]
         [Tooltip("暂无")]
-        [XmlEnum("type")]
+        [XmlAttribute("type")]
         public UnitNodeType type;
 
         /// <summary>

@@ -84,4 +84,28 @@ namespace GameEditor
         [XmlAttribute("value")]
         public string value;
     }
+
+    /// <summary>
+    /// 触发条件
+    /// </summary>
+    [Serializable]
+    public class TriggerCondition
+    {
+        [XmlAttribute("triggerConditionType")]
+        public TriggerConditionType conditionType;
+        [XmlAttribute("value")]
+        public string value;
+    }
+
+    /// <summary>
+    /// 触发动作
+    /// </summary>
+    [Serializable]
+    public class TriggerAction
+    {
+        [XmlAttribute("triggerActionType")]
+        public TriggerActionType actionType;
+        [XmlAttribute("value")]
+        public string value;
+    }
 }

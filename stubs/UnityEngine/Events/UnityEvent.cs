@@ -1,0 +1,43 @@
+// Part of the stand-in for the Unity engine: UnityEngine.Events (runtime listeners only).
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        private List<UnityAction> m_Calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        public void Invoke()
+        {
+            // A copy, so a listener may add or remove listeners while it runs.
+            foreach (UnityAction call in m_Calls.ToArray())
+            {
+                call();
+            }
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in m_Calls.ToArray())
+            {
+                call(arg0);
+            }
+        }
+    }
+}
