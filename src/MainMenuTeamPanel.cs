@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DB;
-using NetMessage.Team.Types;
+using static NetMessage.Team.Types;
 using UnityEngine;
 using UnityEngine.UI;
 

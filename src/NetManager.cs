@@ -57,7 +57,7 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
         this.gameObject.AddComponent<DontDestroy>();
     }
 
-    public void OpenNet(NetType type, string ip, int port)
+    public void OpenNet(NetType type, string ip = "127.0.0.1", int port = 3333)
     {
         m_IP = ip;
         m_Port = port;
@@ -408,11 +408,6 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
     }
     public void CheckClient()
     {
-        if (!m_Client.Connected)
-        {
-            m_Client.Connect();
-        }
-
         // Zero-length datagrams are ignored; only non-empty ones are queued for UpdateEvent.
         m_Client.DatagramReceived += (object sender, AsyncEventArgs e) =>
         {
@@ -442,6 +437,12 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
         m_Client.ServerExceptionOccurred += (object sender, System.EventArgs e) =>
         {
         };
+
+        // Connect after the handlers are in place, so that a quick connect is not missed.
+        if (!m_Client.Connected)
+        {
+            m_Client.Connect();
+        }
     }
     public string GetIPAdress()
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using NetMessage.PVP.Types;
+using static NetMessage.PVP.Types;
 
 [System.Serializable]
 public class PvpResultPanel : BasePanel

@@ -1,4 +1,4 @@
-using NetMessage.Chat.Types;
+using static NetMessage.Chat.Types;
 using UnityEngine;
 
 /// <summary>
