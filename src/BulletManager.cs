@@ -136,9 +136,7 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
         }
         else
         {
-            // This single-shot path calls PlayerAttackSound, so it plays at the main player's
-            // position at volume 1 or 0.1 instead of at the shooter's position.
-            PlayerAttackSound(uid, dbGun, objs);
+            OtherAttackSound(uid, dbGun, objs);
             if (dbGun.onceNumber > 1)
             {
                 for (int i = 0; i < dbGun.onceNumber; i++)
@@ -341,7 +339,7 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
     /// <summary>
     /// Order matters here. Bullets update first, then queued adds are merged, then removals. A
     /// bullet added this step first updates on the next step, and an id added and removed in the
-    /// same step is removed here.
+    /// same step is removed here. A disposed bullet is removed at the end of the step it ends in.
     /// </summary>
     void FixedUpdate()
     {
@@ -350,6 +348,10 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
             if (!m_ItemList[item].isDisposable)
             {
                 m_ItemList[item].Update();
+            }
+            if (m_ItemList[item].isDisposable)
+            {
+                m_RemoveList.Add(item);
             }
         }
         foreach (BulletItem item in m_AddList)

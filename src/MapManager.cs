@@ -246,7 +246,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 					else
 					{
 						// 只激活某一种类型,是默认的就激活和刷新出来，还是根据事件激活
-						if (item.refresh.refreshType == UnitRefreshType.Default)
+						if (item.refresh.refreshType == UnitRefreshType.AutoTrigger)
 						{
 							// isStart marks an entry as already started, so the range timer and
 							// EventCreateUnit never start it twice.
@@ -886,9 +886,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								{
 									m_KillCount++;
 								}
-								// This compares for equality, so the goal is met only on the death
-								// that makes the count exactly match.
-								if (int.Parse(condition.value) == m_KillCount)
+								// Like the other goals, it stays met once the count is reached.
+								if (int.Parse(condition.value) <= m_KillCount)
 								{
 									conditionNum++;
 								}
