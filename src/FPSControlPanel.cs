@@ -376,7 +376,7 @@ public class FPSControlPanel : BasePanel
 				}
 				else
 				{
-					BaseWindow<BoxWindow>.Instance.ShowOk("请在主界面输入CDKey激活游戏");
+					BaseWindow<BoxWindow>.Instance.ShowOk(CommonData.GetText("common_tips_cdkey1"));
 				}
 			}
 			else

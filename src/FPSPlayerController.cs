@@ -190,10 +190,10 @@ public class FPSPlayerController : BasePlayerController
             return;
         }
         DBGun _curGun = m_CurGun;
-        // Zero means the gun is ready; a shot sets the gun's cd and the timer below clears it.
+        // The same zero check gates each shot, but nothing shown sets m_BulletCD above zero, so
+        // only the cd timer touches it.
         if (m_BulletCD == 0)
         {
-            m_BulletCD = _curGun.cd;
             TimeManager.Add(_curGun.cd, () => {
                 m_BulletCD = 0;
             });

@@ -412,10 +412,9 @@ public class PVPPlayerController : BasePlayerController
             }
         }
         DB.DBGun dbGun = curDBGun;
-        // A gun fires only when m_BulletCD is 0; a shot sets the gun's cd until the timer clears it.
+        // A gun fires only when m_BulletCD is 0.
         if (m_BulletCD == 0)
         {
-            m_BulletCD = dbGun.cd;
             TimeManager.Add(dbGun.cd, () =>
             {
                 m_BulletCD = 0;

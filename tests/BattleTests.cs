@@ -43,12 +43,12 @@ public class BattleTests
         }
 
         /// <summary>
-        /// A zombie standing still on a Line move at x,1,z; its sequence is given as node XML.
+        /// A zombie standing still on a Line move at x,0,z; its sequence is given as node XML.
         /// </summary>
         public GameUnit Create(int id, float x, float z, Action<UnitXmlData> change = null, string sequence = "<actionSequence sequenceType=\"ForceOnce\"><node type=\"WaitForSeconds\" value=\"100\"/></actionSequence>", string ex = "")
         {
             MapXmlItem item = GameUtils.DeSerializeString<MapXmlItem>(string.Format(
-                "<MapXmlItem id=\"{0}\" templateId=\"zombie{0}\"><transform position=\"{1},1,{2}\" rotation=\"0,0,0\" scale=\"1,1,1\"/>{3}{4}<refresh createNumber=\"1\"/></MapXmlItem>",
+                "<MapXmlItem id=\"{0}\" templateId=\"zombie{0}\"><transform position=\"{1},0,{2}\" rotation=\"0,0,0\" scale=\"1,1,1\"/>{3}{4}<refresh createNumber=\"1\"/></MapXmlItem>",
                 id, x, z, sequence, ex));
             UnitXmlData data = CommonData.GetUnitTemplate("zombie");
             data.moveType = UnitMoveType.Line;

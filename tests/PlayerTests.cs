@@ -14,9 +14,9 @@ using Xunit;
 public class PlayerTests
 {
     // The first start up to the main menu: English from the picker, then a tap on the CG.
-    const string FirstMenu = "wait 4\npick Language/Dropdown 1\nclick Language/Ok\nwait 1\nclick CGWindow(Clone)\nwait 1\n";
+    internal const string FirstMenu = "wait 4\npick Language/Dropdown 1\nclick Language/Ok\nwait 1\nclick CGWindow(Clone)\nwait 1\n";
     // A later start up to the main menu.
-    const string Menu = "wait 4\nclick CGWindow(Clone)\nwait 1\n";
+    internal const string Menu = "wait 4\nclick CGWindow(Clone)\nwait 1\n";
 
     [Fact]
     public void FirstStartPicksTheLanguageOnceAndTheCGLeadsToTheMenu()
@@ -73,7 +73,7 @@ public class PlayerTests
         Assert.Contains("Map:1", output);
         string after = output.Substring(output.IndexOf("Map:1"));
         Assert.DoesNotContain("MainMenuWindow", after);
-        Assert.Contains("LoadingWindow(Clone)/Text", after);
+        Assert.Contains("FPSWindow(Clone)/ControlPanel", after);
     }
 
     [Fact]
@@ -164,7 +164,7 @@ public class PlayerTests
         Assert.Contains("TeamPanel/Search/Join/InputField", output);
     }
 
-    static Process Start(string dll, params string[] args)
+    internal static Process Start(string dll, params string[] args)
     {
         ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
         info.ArgumentList.Add(dll);
@@ -176,12 +176,15 @@ public class PlayerTests
     }
 
     // A copy of the shipped data and a persistent folder of its own, for one or more runs of the player.
-    sealed class PlayerRun : IDisposable
+    internal sealed class PlayerRun : IDisposable
     {
         readonly string m_Root = Path.Combine(Path.GetTempPath(), "fps-player-" + Guid.NewGuid().ToString("N"));
+        readonly string[] m_Options;
 
-        public PlayerRun()
+        // options: more player options for every run, e.g. "--platform", "Android".
+        public PlayerRun(params string[] options)
         {
+            m_Options = options;
             foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
             {
                 string rel = Path.GetRelativePath(AppContext.BaseDirectory, file);
@@ -193,6 +196,7 @@ public class PlayerTests
             }
         }
 
+        public string Root { get { return m_Root; } }
         public string Data { get { return Path.Combine(m_Root, "Data"); } }
         public string ConfigPath { get { return Path.Combine(m_Root, "Assets", "StreamingAssets", "AppConfig.xml"); } }
         public string Config { get { return File.ReadAllText(ConfigPath); } }
@@ -205,7 +209,7 @@ public class PlayerTests
         // One run: the commands, then the end of input (unless endInput is false); what it printed.
         public string Session(string commands, double speed = 50, bool endInput = true)
         {
-            using Process player = Start(Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--root", m_Root, "--data", Data, "--speed", speed.ToString(CultureInfo.InvariantCulture));
+            using Process player = Start(Path.Combine(AppContext.BaseDirectory, "Player.dll"), new[] { "--root", m_Root, "--data", Data, "--speed", speed.ToString(CultureInfo.InvariantCulture) }.Concat(m_Options).ToArray());
             var output = player.StandardOutput.ReadToEndAsync();
             player.StandardInput.Write(commands);
             player.StandardInput.Flush();

@@ -21,6 +21,7 @@ public static class Program
     static float s_WaitUntil;
     static bool s_Quit;
     static List<KeyCode> s_Pressed = new List<KeyCode>();
+    static bool s_Touched;
 
     public static int Main(string[] args)
     {
@@ -28,6 +29,7 @@ public static class Program
         string data = null;
         RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         double speed = 1;
+        string behaviour = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             switch (args[i])
@@ -36,11 +38,20 @@ public static class Program
                 case "--data": data = args[i + 1]; break;
                 case "--platform": platform = Enum.Parse<RuntimePlatform>(args[i + 1]); break;
                 case "--speed": speed = double.Parse(args[i + 1], CultureInfo.InvariantCulture); break;
+                case "--behaviour": behaviour = args[i + 1]; break;
                 default: Console.WriteLine("unknown option " + args[i]); return 1;
             }
         }
         Engine.Boot(Path.Combine(root, "Assets"), data ?? Path.Combine(root, "PersistentData"), platform);
-        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Logo");
+        if (behaviour != null)
+        {
+            // A debug screen whose scene is not shipped: a new object with that behaviour of the game is all there is.
+            new GameObject(behaviour).AddComponent(Type.GetType(behaviour + ", Assembly-CSharp", true));
+        }
+        else
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Logo");
+        }
 
         Thread reader = new Thread(() =>
         {
@@ -83,6 +94,11 @@ public static class Program
                 Input.SetKey(key, false);
             }
             s_Pressed.Clear();
+            if (s_Touched)
+            {
+                Input.SetTouches();
+                s_Touched = false;
+            }
             int ahead = (int)(frame * 1000 / 60.0 / speed - clock.ElapsedMilliseconds);
             if (ahead > 0)
             {
@@ -121,7 +137,12 @@ public static class Program
                 if ((go = Find(rest)) != null) Pointer(go, ExecuteEvents.pointerUpHandler);
                 break;
             case "type":
-                if ((go = Find(pair[0])) != null && Need(go.GetComponent<InputField>(), pair[0]) is InputField field)
+                if (pair[0].StartsWith("{"))
+                {
+                    // {N}: the N-th OnGUI text field of a debug screen, during the next frame.
+                    GUILayout.Type(int.Parse(pair[0].Trim('{', '}')), arg);
+                }
+                else if ((go = Find(pair[0])) != null && Need(go.GetComponent<InputField>(), pair[0]) is InputField field)
                 {
                     field.text = arg;
                     field.onEndEdit.Invoke(field.text);
@@ -152,6 +173,13 @@ public static class Program
                     Console.WriteLine("unknown key " + rest);
                 }
                 break;
+            case "aim":
+                // A finger dragged X, Y pixels from the screen's centre during one frame.
+                string[] xy = rest.Split(' ');
+                Vector2 drag = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                Input.SetTouches(new Touch { position = new Vector2(Screen.width / 2, Screen.height / 2) + drag, deltaPosition = drag, phase = TouchPhase.Moved });
+                s_Touched = true;
+                break;
             case "ble":
                 string[] ble = rest.Split(' ');
                 if (ble[0] == "key" && ble.Length == 2)
@@ -166,6 +194,10 @@ public static class Program
                 {
                     Console.WriteLine("unknown command " + line);
                 }
+                break;
+            case "press":
+                // An OnGUI button by its label, during the next frame.
+                GUILayout.Press(rest);
                 break;
             case "quit":
                 s_Quit = true;
@@ -239,6 +271,14 @@ public static class Program
                 Console.WriteLine(Describe(t));
             }
         }
+        if (path == "")
+        {
+            // What the debug screens' OnGUI drew last frame: labels, [buttons], {text fields}.
+            foreach (string entry in GUILayout.drawn)
+            {
+                Console.WriteLine("GUI " + entry.Replace("\n", "\\n"));
+            }
+        }
     }
 
     static string Describe(Transform t)
@@ -253,7 +293,14 @@ public static class Program
                 case Dropdown drop: line += " value=" + drop.value + (drop.options.Count > drop.value ? " \"" + drop.options[drop.value].text + "\"" : ""); break;
                 case InputField field: line += " input=\"" + field.text + "\""; break;
                 case Image image when image.fillAmount != 1: line += " fill=" + image.fillAmount.ToString(CultureInfo.InvariantCulture); break;
+                case GameUnit unit: line += " hp=" + unit.hp + " at " + t.position; break;
                 case AudioSource audio when audio.clip != null: line += " audio=" + audio.clip.name + (audio.isPlaying ? " playing" : " stopped"); break;
+                case Camera camera: line += " fov=" + camera.fieldOfView.ToString(CultureInfo.InvariantCulture); break;
+                case MeshRenderer mesh when mesh.material.mainTexture is WebCamTexture webcam: line += " webcam=" + webcam.deviceName + (webcam.isPlaying ? " playing" : " stopped"); break;
+            }
+            if (c is Camera view && view.clearFlags != CameraClearFlags.Skybox)
+            {
+                line += " clear=" + view.clearFlags;
             }
             if (c is Button button && !button.interactable)
             {
