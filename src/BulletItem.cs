@@ -23,8 +23,8 @@ public class BulletItem : IBulletItem
     protected GameUnit m_Target;
     protected GameUnit m_HitUnit;
 
-    // 默认层、触发区和弹道碰撞层
-    private const int m_Mask = (1 << (int)CommonData.Layer.Default) | (1 << (int)CommonData.Layer.Trigger) | (1 << (int)CommonData.Layer.Hide);
+    // 默认层、触发区和弹道碰撞层, and the UI layer, where a PVP player's own body goes in first person
+    private const int m_Mask = (1 << (int)CommonData.Layer.Default) | (1 << (int)CommonData.Layer.UI) | (1 << (int)CommonData.Layer.Trigger) | (1 << (int)CommonData.Layer.Hide);
 
     public virtual void Init()
     {

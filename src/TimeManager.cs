@@ -111,12 +111,14 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager>
 
     public void ClearHandler()
     {
-        // Only timers already merged into m_ItemList are queued; ones still waiting in m_AddList
-        // are kept.
+        // Every timer stops at once, those still waiting in m_AddList too; timers added after the
+        // clear are kept.
         foreach(Timer time in m_ItemList)
         {
+            time.Dispose();
             m_RemoveList.Add(time.id);
         }
+        m_AddList.Clear();
     }
 
     void FixedUpdate()
