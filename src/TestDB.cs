@@ -108,7 +108,7 @@ public class TestDB : MonoBehaviour
     {
         if (GUILayout.Button("Add"))
         {
-
+            TestA(0);
         }
 
         if (GUILayout.Button("Remove"))

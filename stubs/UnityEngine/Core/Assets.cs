@@ -1,35 +1,45 @@
-// Part of the plain stand-in for the Unity engine: asset bundles as folders, the manifest, and blank asset placeholders.
+// Part of the plain stand-in for the Unity engine: asset bundles as folders or single files, the manifest, and blank asset placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A folder of asset files; asset name = file name without its last extension.</summary>
+    /// <summary>
+    /// A folder of asset files, or one file: a zip of such a folder's files, unpacked to a temporary folder while it
+    /// is loaded. Asset name = file name without its last extension.
+    /// </summary>
     public class AssetBundle : Object
     {
         static List<AssetBundle> s_Loaded = new List<AssetBundle>();
+        string m_Source;
         string m_Path;
         Dictionary<string, Object> m_Assets = new Dictionary<string, Object>();
 
         public static AssetBundle LoadFromFile(string path)
         {
             string full = Path.GetFullPath(path);
-            if (!Directory.Exists(full))
+            if (!Directory.Exists(full) && !File.Exists(full))
             {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            if (s_Loaded.Exists(b => b.m_Path == full))
+            if (s_Loaded.Exists(b => b.m_Source == full))
             {
                 Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
                 return null;
             }
-            AssetBundle bundle = new AssetBundle { m_Path = full, m_Name = Path.GetFileName(full) };
-            foreach (string scene in Directory.GetFiles(full, "*.unity"))
+            AssetBundle bundle = new AssetBundle { m_Source = full, m_Path = full, m_Name = Path.GetFileName(full) };
+            if (File.Exists(full))
+            {
+                bundle.m_Path = Path.Combine(Path.GetTempPath(), "bundle-" + Guid.NewGuid().ToString("N"));
+                ZipFile.ExtractToDirectory(full, bundle.m_Path);
+            }
+            foreach (string scene in Directory.GetFiles(bundle.m_Path, "*.unity"))
             {
                 SceneManagement.SceneManager.s_BundleScenes[Path.GetFileNameWithoutExtension(scene)] = scene;
             }
@@ -93,6 +103,10 @@ namespace UnityEngine
                 {
                     if (asset != null) DestroyImmediate(asset);
                 }
+            }
+            if (m_Path != m_Source)
+            {
+                Directory.Delete(m_Path, true);
             }
             m_Destroyed = true;
         }

@@ -73,7 +73,8 @@ namespace UnityEngine
                 if (!moved)
                 {
                     m_Stack.Pop();
-                    m_Done = m_Stack.Count == 0;
+                    // A stop from inside a nested routine holds.
+                    m_Done |= m_Stack.Count == 0;
                     continue;
                 }
                 m_Wait = top.Current;

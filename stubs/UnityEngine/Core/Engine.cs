@@ -87,6 +87,7 @@ namespace UnityEngine
             {
                 DestroyNow(root);
             }
+            AssetBundle.UnloadAll();
         }
 
         static void RunStarts()

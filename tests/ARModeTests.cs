@@ -1,0 +1,19 @@
+using Xunit;
+using PlayerRun = PlayerTests.PlayerRun;
+
+/// <summary>
+/// The AR mode: a map whose modeType is AR shows the camera image behind the scene.
+/// </summary>
+public class ARModeTests
+{
+    [Fact]
+    public void AnARMapPutsTheCameraImageBehindTheScene()
+    {
+        using PlayerRun run = new PlayerRun();
+        string output = run.Session(PlayerTests.FirstMenu + "show Mode/4\nclick Mode/4\nwait 0.2\nclick BackOrSelect/Start\nwait 3\nshow MapManager\nshow @MainCamera\n");
+        Assert.Contains("Mode/4/Text \"AR mode\"", output);
+        Assert.Contains("Map:41", output);
+        Assert.Contains("MapManager/LocalCamera(Clone)/Quad webcam=Camera playing", output);
+        Assert.Matches("/@MainCamera .*clear=Depth", output);
+    }
+}
