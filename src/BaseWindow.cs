@@ -50,14 +50,14 @@ public class BaseWindow<T> : BaseMonoBehaviour where T : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroying any window of this type clears the shared instance, so the next Instance access
-    /// creates a new one.
+    /// Destroying the shared instance clears it, so the next Instance access creates a new one;
+    /// another window of this type leaves it.
     /// </summary>
     public void OnDestroy()
     {
         lock (m_Lock)
         {
-            if (m_Instance != null)
+            if (m_Instance == this)
             {
                 UnityEngine.Object.Destroy(m_Instance.gameObject);
                 m_Instance = null;

@@ -144,7 +144,7 @@ public class CustomScrollPanel : MonoBehaviour, IDisposable
         }
         else
         {
-            position.y = -m_NodeSize.y * y ;
+            position.y = m_NodeSize.y * y ;
         }
         LookAt(position);
     }
@@ -248,10 +248,13 @@ public class CustomScrollPanel : MonoBehaviour, IDisposable
                 }
             }
 
-            // Newly visible cells, or every visible cell when forced, get a node and the callback.
+            // Newly visible cells get a node; every visible cell, when forced, gets the callback.
             if((!item.active || force) && bIsActive)
             {
-                item.gameObject = GetNode();
+                if (item.gameObject == null)
+                {
+                    item.gameObject = GetNode();
+                }
                 if(item.gameObject != null)
                 {
                     item.gameObject.SetActive(true);
@@ -288,6 +291,7 @@ public class CustomScrollPanel : MonoBehaviour, IDisposable
 
     public void Dispose()
     {
+        m_ScrollRect.onValueChanged.RemoveAllListeners();
         m_ScrollRect = null;
         m_Container = null;
         m_TemplateNode = null;

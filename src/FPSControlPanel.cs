@@ -32,6 +32,7 @@ public class FPSControlPanel : BasePanel
 	public Image m_BulletCDImg;
 	public Image m_FirstCDImg;
 	private object cdTween;
+	private Image m_CDTweenImg;
 
 	// states
 	private Text m_TimeTxt;
@@ -47,6 +48,8 @@ public class FPSControlPanel : BasePanel
 
 	private GameObject m_MissionFailed;
 	private GameObject m_MissionCompleted;
+	private int m_FadeTimeId;
+	private int m_MissionTimeId;
 
 	public FPSControlPanel(GameObject obj) : base(obj)
 	{
@@ -292,6 +295,9 @@ public class FPSControlPanel : BasePanel
 			TimeManager.Remove(m_TimeId);
         }
 		m_TimeId = 0;
+		TimeManager.Remove(m_MatchTimeId);
+		TimeManager.Remove(m_FadeTimeId);
+		TimeManager.Remove(m_MissionTimeId);
 
 		EventManager.RemoveEventListener("Scene.Befor", CloseHandler);
 		EventManager.RemoveEventListener<int, int>("Battle.Player.Head", RefreshPlayerHead);
@@ -301,6 +307,7 @@ public class FPSControlPanel : BasePanel
 	// ------------------------ time ------------------------
 
 	int m_TimeId;
+	int m_MatchTimeId;
 
 	/// <summary>
 	/// Counts up from 00:00 once a second and shows minutes and seconds; at 3725 s it reads 02:05,
@@ -315,7 +322,7 @@ public class FPSControlPanel : BasePanel
 		int hour = 0;
 		int sec = 0;
 
-		TimeManager.Add(1, -1, () =>
+		m_MatchTimeId = TimeManager.Add(1, -1, () =>
 		{
 			secTotal++;
 			sec = secTotal;
@@ -537,8 +544,7 @@ public class FPSControlPanel : BasePanel
 
 	/// <summary>
 	/// Firing repeats on a timer at the gun's cd interval, up to 1000 shots, and stops itself when
-	/// the bullets run out. It shares m_TimeId with the match timer, so the old timer is removed
-	/// before a new one starts.
+	/// the bullets run out. The old timer is removed before a new one starts.
 	/// </summary>
 	public void AttackHandler(bool play)
 	{
@@ -596,19 +602,24 @@ public class FPSControlPanel : BasePanel
 
 	/// <summary>
 	/// A zero time hides the fill at once; otherwise it drains from full to empty over time seconds
-	/// and hides at 0. Both images share one tween handle, so only the latest is killed.
+	/// and hides at 0. Both images share one tween handle, which a zero time kills only when it
+	/// is this image's.
 	/// </summary>
 	private void SetCD(Image img, float time)
 	{
 		if (time == 0)
         {
 			img.gameObject.SetActive(false);
-			DOTween.Kill(cdTween);
+			if (m_CDTweenImg == img)
+			{
+				DOTween.Kill(cdTween);
+			}
 		}
 		else
         {
 			img.gameObject.SetActive(true);
 			img.fillAmount = 1;
+			m_CDTweenImg = img;
 			cdTween = DOTween.To(() => { return img.fillAmount; },
 			(x) =>
 			{
@@ -670,13 +681,13 @@ public class FPSControlPanel : BasePanel
 		damageImg.gameObject.SetActive(true);
 		damageImg.color = new Color(0, 0, 0, 0);
 		float col = 0; ;
-		TimeManager.Add(0.05f, 20, () =>
+		m_FadeTimeId = TimeManager.Add(0.05f, 20, () =>
 		{
 			col += 0.05f;
 			damageImg.color = new Color(0, 0, 0, col);
         });
 		
-		TimeManager.Add(2, () => {
+		m_MissionTimeId = TimeManager.Add(2, () => {
 			m_MissionCompleted.SetActive(victory);
 			m_MissionFailed.SetActive(!victory);
 		});

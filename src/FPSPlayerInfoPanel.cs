@@ -32,6 +32,8 @@ public class FPSPlayerInfoPanel : BasePanel
 
         m_HpBar = MyGetComponent<Image>("Hp/Bar");
         m_HpTxt = MyGetComponent<Text>("Hp/Text");
+        m_ShieldBar = MyGetComponent<Image>("Shield/Bar");
+        m_ShieldTxt = MyGetComponent<Text>("Shield/Text");
     }
 
     /// <summary>

@@ -116,4 +116,16 @@ public class LocalCamera : MonoBehaviour
     private void Update()
     {
     }
+
+    private void OnDestroy()
+    {
+        if (webTex != null)
+        {
+            webTex.Stop();
+        }
+        if (selfRT != null)
+        {
+            Destroy(selfRT);
+        }
+    }
 }

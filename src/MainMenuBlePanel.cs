@@ -21,6 +21,7 @@ public class MainMenuBlePanel : BasePanel
     private List<GameObject> m_BleList = new List<GameObject>();
 
     private int m_TimeId;
+    private System.Action<bool> m_OnState;
 
     public MainMenuBlePanel(GameObject obj) : base(obj) { }
 
@@ -46,11 +47,11 @@ public class MainMenuBlePanel : BasePanel
 
         SDKManager.Instance.Init();
         SDKManager.Instance.onBleList = OnBleList;
-        // Subscribed with +=, but Dispose assigns null, which also drops the mode panel's handler
-        // on the same event.
-        SDKManager.Instance.onState += (f)=> {
+        // Subscribed with += and removed with -= in Dispose, so the mode panel's handler stays.
+        m_OnState = (f)=> {
             m_BleState.SetActive(f);
         };
+        SDKManager.Instance.onState += m_OnState;
         m_BleState.SetActive(SDKManager.isConnected);
         m_AutoConnectTog.isOn = CommonData.IsAutoConnectBle;
         SDKManager.isAutoConnect = CommonData.IsAutoConnectBle;
@@ -179,7 +180,7 @@ public class MainMenuBlePanel : BasePanel
         base.Dispose();
         TimeManager.Remove(m_TimeId);
         SDKManager.Instance.onBleList = null;
-        SDKManager.Instance.onState = null;
+        SDKManager.Instance.onState -= m_OnState;
         m_TempBleNode = null;
         foreach (var node in m_BleList)
         {

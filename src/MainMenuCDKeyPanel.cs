@@ -64,6 +64,7 @@ public class MainMenuCDKeyPanel : BasePanel
         m_KeyInp = null;
         UIListener.Clear(m_OkBtn);
         m_OkBtn = null;
+        UIListener.Clear(m_Img);
         m_Img = null;
     }
 }

@@ -20,6 +20,7 @@ public class MainMenuModePanel : BasePanel
     private Text m_VersionTxt = null;
     [SerializeField]
     private GameObject m_BleState= null;
+    private Action<bool> m_OnState;
 
     public MainMenuRenamePanel renamePanel;
     public MainMenuSettingsPanel settingsPanel;
@@ -91,11 +92,11 @@ public class MainMenuModePanel : BasePanel
             renamePanel.Open();
         };
 
-        // Added with +=; the Bluetooth panel and Dispose both assign this event, which replaces
-        // this handler.
-        SDKManager.Instance.onState += (f) => {
+        // Added with += and removed with -= in Dispose, so the Bluetooth panel's handler stays.
+        m_OnState = (f) => {
             m_BleState.SetActive(f);
         };
+        SDKManager.Instance.onState += m_OnState;
         m_BleState.SetActive(SDKManager.isConnected);
         RefreshName();
     }
@@ -176,7 +177,7 @@ public class MainMenuModePanel : BasePanel
     public override void Dispose()
     {
         base.Dispose();
-        SDKManager.Instance.onState = null;
+        SDKManager.Instance.onState -= m_OnState;
         renamePanel.Dispose();
         renamePanel = null;
         settingsPanel.Dispose();
@@ -185,7 +186,6 @@ public class MainMenuModePanel : BasePanel
         blePanel = null;
         cdkPanel.Dispose();
         cdkPanel = null;
-        m_BtnList.Clear();
         UIListener.Clear(m_NameBtn);
         m_NameBtn = null;
         m_NameTxt = null;

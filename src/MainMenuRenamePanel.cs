@@ -54,6 +54,7 @@ public class MainMenuRenamePanel : BasePanel
         m_NameInp = null;
         UIListener.Clear(m_OkBtn);
         m_OkBtn = null;
+        UIListener.Clear(m_Img);
         m_Img = null;
     }
 }

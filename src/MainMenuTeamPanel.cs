@@ -338,6 +338,7 @@ public class MainMenuTeamPanel : BasePanel
     {
         SetAlert("Error");
         NetManager.Instance.CloseNet(NetManager.NetType.Client);
+        SetRoomShow(false);
     }
 
     private void SelectTeam(int num)
@@ -384,6 +385,8 @@ public class MainMenuTeamPanel : BasePanel
         m_Team2Btn = null;
         UIListener.Clear(m_MapDropdown);
         m_MapDropdown = null;
+        UIListener.Clear(m_RoundDropdown);
+        m_RoundDropdown = null;
         m_Team1List.Clear();
         m_Team1List = null;
         m_Team2List.Clear();

@@ -134,7 +134,7 @@ public class PveResultPanel : BasePanel
     {
         if (CommonData.CurDBMap != null)
         {
-            m_DescTxt.text = string.Format("LEVEL {0} COMPLETED", CommonData.CurDBMap.name);
+            m_DescTxt.text = string.Format(victory ? "LEVEL {0} COMPLETED" : "LEVEL {0} FAILED", CommonData.CurDBMap.name);
 
             // Only the first three stars exist, so any level above 3 lights all three.
             int starMax = CommonData.CurDBMap.level;

@@ -146,6 +146,9 @@ public class PvpResultPanel : BasePanel
             else
             {
                 id.text = string.Empty;
+                name.text = string.Empty;
+                count.text = string.Empty;
+                score.text = string.Empty;
             }
         }
     }

@@ -48,7 +48,11 @@ public class StoryWindow : BaseWindow<StoryWindow>
     {
         if (id != 0)
         {
-            m_LastTimeScale = Time.timeScale;
+            // A story already showing has paused time; the scale from before it is kept.
+            if (!isStory)
+            {
+                m_LastTimeScale = Time.timeScale;
+            }
             Time.timeScale = 0;
             m_StoryIndex = 0;
             List<DBStory> list = DBManager.GetDataList<DBStory>();

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 using PlayerRun = PlayerTests.PlayerRun;
 
@@ -15,5 +16,17 @@ public class ARModeTests
         Assert.Contains("Map:41", output);
         Assert.Contains("MapManager/LocalCamera(Clone)/Quad webcam=Camera playing", output);
         Assert.Matches("/@MainCamera .*clear=Depth", output);
+    }
+
+    [Fact]
+    public void TheCameraStopsWhenItsObjectIsDestroyed()
+    {
+        TestEngine.LoadBundles();
+        GameObject camera = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.FPS_LOCAL_CAMERA);
+        TestEngine.Frames(0.1f);
+        WebCamTexture webcam = (WebCamTexture)camera.GetComponent<LocalCamera>().meshRenderer.material.mainTexture;
+        Assert.True(webcam.isPlaying);
+        Object.DestroyImmediate(camera);
+        Assert.False(webcam.isPlaying);
     }
 }

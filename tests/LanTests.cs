@@ -305,4 +305,15 @@ public class LanTests
             m_Run.Dispose();
         }
     }
+
+    [Fact]
+    public void TheHostsGameEndingSendsTheOthersBackToTheSearch()
+    {
+        using Lan lan = new Lan();
+        using Player alice = lan.Start(0, "Alice"), bob = lan.Start(1, "Bob");
+        Room(alice, bob);
+        // The host's game ends without a quit from the room: the connection drops.
+        alice.Send("quit");
+        Assert.DoesNotContain("TeamPanel/Room", bob.Until("show TeamPanel", "Search/Alert \"Error\""));
+    }
 }

@@ -181,4 +181,49 @@ public class LevelTests
         Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("Map:1")));
         Assert.Contains("StoryPanel/Bottom/Name \"Captain\"", output.Substring(output.IndexOf("PveResultPanel")));
     }
+
+    [Fact]
+    public void ALossResultSaysTheLevelFailed()
+    {
+        using PlayerRun run = new PlayerRun();
+        string output = run.Session(PlayerTests.FirstMenu + Level + "wait 28\nshow PveResultPanel/Title\n");
+        Assert.Contains("Title/Result \"LEVEL 1-1 FAILED\"", output);
+    }
+
+    [Fact]
+    public void TheShieldShowsBesideTheHp()
+    {
+        TestEngine.LoadBundles();
+        UnityEngine.GameObject window = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.UI_WIN_FPS);
+        FPSPlayerInfoPanel panel = new FPSPlayerInfoPanel(window.FindChild("ControlPanel/PlayerInfoPanel"));
+        panel.RefreshPlayerShield(30, 60);
+        Assert.Equal("30/60", window.GetComponent<UnityEngine.UI.Text>("ControlPanel/PlayerInfoPanel/Shield/Text").text);
+        Assert.Equal(0.5f, window.GetComponent<UnityEngine.UI.Image>("ControlPanel/PlayerInfoPanel/Shield/Bar").fillAmount);
+        UnityEngine.Object.DestroyImmediate(window);
+    }
+
+    [Fact]
+    public void AStoryStartedWhileAnotherShowsResumesTimeAtItsEnd()
+    {
+        TestEngine.LoadBundles();
+        StoryWindow story = StoryWindow.Instance;
+        story.container = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.UI_WIN_STORY);
+        story.OpenHandler();
+        try
+        {
+            // Group 1 has two lines: both stories start, then two taps end the second.
+            story.PlayStory(1);
+            story.PlayStory(1);
+            story.PlayStory();
+            story.PlayStory();
+            Assert.False(story.isStory);
+            Assert.Equal(1f, UnityEngine.Time.timeScale);
+        }
+        finally
+        {
+            UnityEngine.Time.timeScale = 1;
+            story.CloseHandler();
+            UnityEngine.Object.DestroyImmediate(story);
+        }
+    }
 }

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -162,6 +164,31 @@ public class PlayerTests
         string output = run.Session(FirstMenu + "click Mode/2\nwait 0.2\nshow TeamPanel\nclick Search/BackOrSelect/Back\nclick Menu/Button/1\n", 50, false);
         Assert.Contains("TeamPanel/Search/Create", output);
         Assert.Contains("TeamPanel/Search/Join/InputField", output);
+    }
+
+    [Fact]
+    public void TheLevelListShowsOneNodeACellAndLooksAtARow()
+    {
+        TestEngine.LoadBundles();
+        GameObject window = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.UI_WIN_MAINMENU);
+        GameObject scroll = window.FindChild("LevelPanel/Scroll");
+        Transform content = scroll.FindChild("Content").transform;
+        GameObject template = content.gameObject.FindChild("Toggle");
+        template.SetActive(false);
+        Func<int> shown = () => Enumerable.Range(0, content.childCount).Count(i => content.GetChild(i).gameObject.activeSelf);
+        CustomScrollPanel panel = scroll.AddComponent<CustomScrollPanel>();
+        panel.Init(new Vector2(200, 100), template, (i, x, y, node) => { });
+        // The horizontal list of 1200 shows cells 0 to 6; looking at the first again keeps their nodes.
+        panel.Reset(10, 1);
+        Assert.Equal(7, shown());
+        panel.LookAt(0, 0);
+        Assert.Equal(7, shown());
+        // Made vertical, 300 high: looking at row 5 shows it.
+        scroll.GetComponent<ScrollRect>().horizontal = false;
+        panel.Reset(1, 10);
+        panel.LookAt(0, 5);
+        Assert.NotNull(panel.GetNode(5));
+        UnityEngine.Object.DestroyImmediate(window);
     }
 
     internal static Process Start(string dll, params string[] args)
