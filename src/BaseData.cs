@@ -363,8 +363,9 @@ public class CommonData
         {
             modeType = ModeType.Online;
         }
-        // This overload does not set CurDBMap, so LoadNextMap and ReloadCurrentMap act on whatever
-        // map was loaded through a DBMap before.
+        // The first DB map with this xml becomes CurDBMap (null if none), so LoadNextMap and
+        // ReloadCurrentMap act on this map and not on one loaded before.
+        CurDBMap = DBManager.GetDataList<DBMap>().Where(o => o.xml.ToString() == map).FirstOrDefault();
         CurLevel = 1;
         MapXmlData mapXml = GetMapXml(map);
         FrameworkManager<SceneManager>.Instance.LoadScene(FormatSceneName(mapXml.map), new string[] { "Scenes/$FPS.unity" }, true);
@@ -418,7 +419,7 @@ public class CommonData
 
         for (int i = 0; i < dbList.Count; i++)
         {
-            // CurDBMap must already be set by a previous LoadMap(DBMap) call; a null value throws
+            // CurDBMap must already be set by a previous LoadMap call; a null value throws
             // here. Example: ids 3,5,8 with current 5 load 8; with current 8 the fallback 3 stays.
             if (dbList[i].id == CurDBMap.id && i + 1 < dbList.Count)
             {

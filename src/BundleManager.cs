@@ -278,7 +278,8 @@ public class BundleManager : FrameworkManager<BundleManager>
     {
         string wwwFile = "file://" + Application.streamingAssetsPath + "/" + name;    // WWW方式读取
         string ioFile = Application.persistentDataPath + "/" + name;     // IO方式读取
-        wwwFile = Application.streamingAssetsPath + "/" + name;           // 安卓下IO方式读取
+        if (Application.platform == RuntimePlatform.Android)
+            wwwFile = Application.streamingAssetsPath + "/" + name;           // 安卓下IO方式读取
 
         WWW www = new WWW(wwwFile);
         yield return www;
@@ -296,7 +297,8 @@ public class BundleManager : FrameworkManager<BundleManager>
     {
         string wwwFile = "file://" + Application.streamingAssetsPath + "/" + from;    // WWW方式读取
         string ioFile = Application.persistentDataPath + "/" + to;     // IO方式读取
-        wwwFile = Application.streamingAssetsPath + "/" + from;           // 安卓下IO方式读取
+        if (Application.platform == RuntimePlatform.Android)
+            wwwFile = Application.streamingAssetsPath + "/" + from;           // 安卓下IO方式读取
 
         WWW www = new WWW(wwwFile);
         yield return www;
@@ -321,8 +323,9 @@ public class BundleManager : FrameworkManager<BundleManager>
         }
         else
             return;
-        StartCoroutine(UpdateAllBundle());
+        m_UpdateCoroutine = StartCoroutine(UpdateAllBundle());
     }
+    Coroutine m_UpdateCoroutine;
     public bool loading = false;
     string m_Log = "None";
     public string Log
@@ -409,19 +412,21 @@ public class BundleManager : FrameworkManager<BundleManager>
         m_Log = "Loading";
     }
     /// <summary>
-    /// This records the failure and stops all coroutines on this behaviour, including scene loads.
+    /// This records the failure and stops the update coroutine only; scene loads go on.
     /// </summary>
     void UpdateFailed(int id)
     {
         m_Log = "Check AppConfig Error " + id;
         m_UpdateResult = UpdateResultType.Failed;
-        StopAllCoroutines();
+        m_Updating = false;
+        StopCoroutine(m_UpdateCoroutine);
     }
     void UpdateFailed(string content)
     {
         m_Log = "Check AppConfig Error " + content;
         m_UpdateResult = UpdateResultType.Failed;
-        StopAllCoroutines();
+        m_Updating = false;
+        StopCoroutine(m_UpdateCoroutine);
     }
 
     /// <summary>
@@ -638,10 +643,9 @@ public class BundleManager : FrameworkManager<BundleManager>
                     // list, for example "All file:10 Update:2/3".
                     m_Log = string.Format("All file:{0} Update:{1}/{2}"
                         , m_InfoList.Length, m_BundleCount, m_DownloadInfoList.Count);
-                    // Progress is divided by the full bundle count, not by the number of bundles
-                    // that need downloading. If only 3 of 10 bundles are stale, progress ends at
-                    // 0.3, not 1.
-                    m_DownloadProgress = (i + 1) * 1.0f / m_InfoList.Length;
+                    // Progress is divided by the number of bundles that need downloading, so it
+                    // ends at 1 when the last stale bundle is in.
+                    m_DownloadProgress = (i + 1) * 1.0f / list.Length;
                 }
             }
         }
@@ -738,8 +742,8 @@ public class BundleManager : FrameworkManager<BundleManager>
             return o.Key == assetBundleName;
         }).FirstOrDefault().Value;
 
-        // A placeholder entry with no bundle is registered first. If the info has no entry for
-        // this name, lab.info is null and reading lab.info.name throws.
+        // A placeholder entry with no bundle is registered first, under the bundle name, so a
+        // name missing from the info (lab.info null) is registered too.
         if (lab == null || lab.assetBundle == null)
         {
             lab = new AssetBundleInfo(null);
@@ -748,12 +752,12 @@ public class BundleManager : FrameworkManager<BundleManager>
                 return o.name == assetBundleName;
             }).FirstOrDefault();
 
-            if (!m_LoadedAssetBundles.ContainsKey(lab.info.name))
+            if (!m_LoadedAssetBundles.ContainsKey(assetBundleName))
             {
-                m_LoadedAssetBundles.Add(lab.info.name, lab);
+                m_LoadedAssetBundles.Add(assetBundleName, lab);
             }
             else
-                m_LoadedAssetBundles[lab.info.name] = lab;
+                m_LoadedAssetBundles[assetBundleName] = lab;
         }
 
 
@@ -812,6 +816,7 @@ public class BundleManager : FrameworkManager<BundleManager>
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.Log(www.error);
+                yield break;
             }
             else
             {
@@ -920,12 +925,12 @@ public class BundleManager : FrameworkManager<BundleManager>
             {
                 return o.name == assetBundleName;
             }).FirstOrDefault();
-            if (!m_LoadedAssetBundles.ContainsKey(lab.info.name))
+            if (!m_LoadedAssetBundles.ContainsKey(assetBundleName))
             {
-                m_LoadedAssetBundles.Add(lab.info.name, lab);
+                m_LoadedAssetBundles.Add(assetBundleName, lab);
             }
             else
-                m_LoadedAssetBundles[lab.info.name] = lab;
+                m_LoadedAssetBundles[assetBundleName] = lab;
         }
 
         if (lab.info != null)
@@ -1034,7 +1039,7 @@ public class BundleManager : FrameworkManager<BundleManager>
     }
 
     private float m_SceneIndex;  // 加载的场景数
-    private float m_SceneTotal;  // 加载的场景总数
+    private float m_SceneTotal = 1;  // 加载的场景总数
     AsyncOperation m_SceneAsync;
 
     public float GetSceneProgress(int type = 0)

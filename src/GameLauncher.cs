@@ -11,7 +11,7 @@ public class GameLauncher : MonoBehaviour
         BundleManager bundleManager = FrameworkManager<BundleManager>.Instance;
         bundleManager.StartUpdateAllBundles();
 
-        // A failed update stops its coroutine with Updating still set, so the result ends the wait too.
+        // A failed update stops its coroutine and clears Updating; the result tells it from success.
         while (bundleManager.Updating && bundleManager.UpdateResult != BundleManager.UpdateResultType.Failed)
         {
             yield return null;

@@ -74,10 +74,10 @@ public static class GameUtils
     public static void UniformLookAt(GameObject go, Vector3 position, float speed)
     {
         Quaternion qua = Quaternion.LookRotation(position - go.transform.position);
-        float rate = speed / Quaternion.Angle(go.transform.localRotation, qua) * Time.deltaTime;
+        float rate = speed / Quaternion.Angle(go.transform.rotation, qua) * Time.deltaTime;
         if (!float.IsNaN(rate))
         {
-            go.transform.localRotation = Quaternion.Slerp(go.transform.localRotation, qua, rate);
+            go.transform.rotation = Quaternion.Slerp(go.transform.rotation, qua, rate);
         }
     }
 
@@ -398,9 +398,9 @@ public static class GameUtils
     /// <returns></returns>
     public static string GetStringFromVector3(Vector3 vec)
     {
-        // N2 rounds to two decimals in the current culture, so 1.234 becomes "1.23" and a round
-        // trip loses detail below 0.01.
-        return string.Format("{0:N2},{1:N2},{2:N2}", vec.x, vec.y, vec.z);
+        // F2 rounds to two decimals in the current culture, without group separators, so 1.234
+        // becomes "1.23" and a round trip loses detail below 0.01.
+        return string.Format("{0:F2},{1:F2},{2:F2}", vec.x, vec.y, vec.z);
     }
 
     /// <summary>
@@ -502,18 +502,18 @@ public static class GameUtils
     /// <param name="filePath"></param>
     public static void Serialize<T>(T o, string filePath)
     {
-        // Any failure is swallowed, and the caller gets no signal. false overwrites an existing
-        // file.
+        // Any failure is logged as an error. false overwrites an existing file.
         try
         {
             XmlSerializer xmlFormatter = new XmlSerializer(typeof(T));
-            StreamWriter writer = new StreamWriter(filePath, false);
+            using StreamWriter writer = new StreamWriter(filePath, false);
             xmlFormatter.Serialize(writer, o);
             writer.Flush();
             writer.Close();
         }
-        catch (Exception)
+        catch (Exception _e)
         {
+            Debug.LogError(_e.Message);
         }
     }
 
@@ -553,7 +553,7 @@ public static class GameUtils
     /// <param name="filePath"></param>
     public static T DeSerializeDecode<T>(string filePath)
     {
-        StreamReader sr = new StreamReader(filePath);
+        using StreamReader sr = new StreamReader(filePath);
         string name = sr.ReadToEnd();
 
         // Unlike DeSerialize, errors here propagate: a file not in the comma form makes int.Parse
@@ -581,7 +581,7 @@ public static class GameUtils
         try
         {
             XmlSerializer formatter = new XmlSerializer(typeof(T));
-            StreamReader reader = new StreamReader(filePath);
+            using StreamReader reader = new StreamReader(filePath);
             T t = (T)formatter.Deserialize(reader);
             reader.Close();
             return t;

@@ -70,13 +70,17 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
             Singleton<ServerManager>.Instance.Register();
             // An existing server or client is reused, and the new ip and port are then not applied
             // to it.
+            // Each call to CheckServer or CheckClient adds another set of event handlers to the
+            // same object, so they run once for a new one; a later call only starts or connects.
             if (m_Server == null)
             {
                 m_Server = new AsyncServer(port);
+                CheckServer();
             }
-            // Each call to CheckServer or CheckClient adds another set of event handlers to the
-            // same object.
-            CheckServer();
+            else if (!m_Server.IsRunning)
+            {
+                m_Server.Start();
+            }
         }
         else if (type == NetType.Client)
         {
@@ -84,8 +88,12 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
             if (m_Client == null)
             {
                 m_Client = new AsyncClient(ip, port);
+                CheckClient();
             }
-            CheckClient();
+            else
+            {
+                m_Client.Connect();
+            }
         }
     }
 
@@ -203,7 +211,7 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
 
             if (state == 7)
             {
-                m_TempSend = new byte[(int)((float)bytes.Length * 1.5f)];
+                m_TempSend = new byte[bytes.Length - bytes.Length / 2 + bytes.Length];
                 Buffer.BlockCopy(bytes, bytes.Length / 2, m_TempSend, 0, bytes.Length - bytes.Length / 2);
                 Buffer.BlockCopy(bytes, 0, m_TempSend, bytes.Length - bytes.Length / 2, bytes.Length);
             }

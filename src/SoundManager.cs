@@ -58,6 +58,7 @@ public class SoundManager : FrameworkManager<SoundManager>
     public void StopBGM()
     {
         Remove(m_BGMID);
+        m_BGMID = -1;
     }
 
     public int Play(string name, bool loop = false)
@@ -127,9 +128,10 @@ public class SoundManager : FrameworkManager<SoundManager>
         if(loop == false)
         {
             // Non-looping sounds free their source after clip.length seconds of TimeManager Normal
-            // time.
+            // time, unless it was freed early and another sound has taken it since.
             TimeManager.Add(time, () => {
-                Remove(id);
+                if (tempSource.clip == clip)
+                    Remove(id);
             }, TimeManager.TimeType.Normal);
         }
        

@@ -20,8 +20,8 @@ public class Utils
     public static void CompressFileLZMA(string inFile, string outFile)
     {
         SevenZip.Compression.LZMA.Encoder coder = new SevenZip.Compression.LZMA.Encoder();
-        FileStream input = new FileStream(inFile, FileMode.Open);
-        FileStream output = new FileStream(outFile, FileMode.Create);
+        using FileStream input = new FileStream(inFile, FileMode.Open);
+        using FileStream output = new FileStream(outFile, FileMode.Create);
 
         coder.WriteCoderProperties(output);
         // File layout: 5 property bytes, then the 8-byte uncompressed length in BitConverter byte
@@ -41,8 +41,8 @@ public class Utils
     public static void DecompressFileLZMA(string inFile, string outFile)
     {
         SevenZip.Compression.LZMA.Decoder coder = new SevenZip.Compression.LZMA.Decoder();
-        FileStream input = new FileStream(inFile, FileMode.Open);
-        FileStream output = new FileStream(outFile, FileMode.Create);
+        using FileStream input = new FileStream(inFile, FileMode.Open);
+        using FileStream output = new FileStream(outFile, FileMode.Create);
 
         // Read the decoder properties
         byte[] properties = new byte[5];

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using DB;
 using GameEditor;
+using ReadWriteCsv;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -165,5 +167,51 @@ public class FrameworkTests
 
         Assert.Equal(data, File.ReadAllBytes(back));
         Assert.Equal(Utils.CalcCRC(plain), Utils.CalcCRC(back));
+    }
+
+    [Fact]
+    public void AVectorOfAThousandOrMoreReadsBackFromItsString()
+    {
+        Vector3 vec = new Vector3(1234.5f, -2000f, 3f);
+        Assert.Equal(vec, GameUtils.GetVector3FromString(GameUtils.GetStringFromVector3(vec)));
+    }
+
+    [Fact]
+    public void UniformLookAtTurnsAChildOfATurnedParentToTheTarget()
+    {
+        TestEngine.Frames(0.1f);
+        GameObject parent = new GameObject("Turned");
+        parent.transform.rotation = Quaternion.Euler(0, 90, 0);
+        GameObject child = new GameObject("Looker");
+        child.transform.SetParent(parent.transform, false);
+
+        GameUtils.UniformLookAt(child, new Vector3(0, 0, 10), 100000f);
+        Assert.True(Vector3.Distance(Vector3.forward, child.transform.forward) < 0.01f);
+        UnityEngine.Object.Destroy(parent);
+    }
+
+    [Fact]
+    public void AFailedSaveIsReportedAsAnError()
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        GameUtils.Serialize(new PlayerXmlData(), Path.Combine(TestEngine.PersistentPath, "no-such-folder", "PlayerInfo.xml"));
+        Console.SetOut(console);
+        Assert.StartsWith("Error: ", log.ToString());
+    }
+
+    [Fact]
+    public void ACsvRowWhoseLastValueIsEmptyReadsBackWhole()
+    {
+        MemoryStream stream = new MemoryStream();
+        using (CsvFileWriter writer = new CsvFileWriter(stream))
+        {
+            writer.WriteRow(new CsvRow { "a", "b,c", "" });
+        }
+        using CsvFileReader reader = new CsvFileReader(new MemoryStream(stream.ToArray()));
+        CsvRow row = new CsvRow();
+        Assert.True(reader.ReadRow(row));
+        Assert.Equal(new[] { "a", "b,c", "" }, row);
     }
 }

@@ -103,4 +103,34 @@ public class NetworkTests
         EventManager.RemoveEventListener(NetEvents.Client.TeamEvent.TeamStateResponse, onState);
         EventManager.RemoveEventListener(NetEvents.Client.TeamEvent.MemberListResponse, onMembers);
     }
+
+    [Fact]
+    public void OpeningServerAndClientAgainBeforeClosingStillHandlesEachMessageOnce()
+    {
+        TestEngine.Frames(0.1f);
+        var chats = new List<string>();
+        int connects = 0;
+        Action<ChatResponse> handler = (response) => chats.Add(response.ChatData);
+        EventManager.AddEventListener(NetEvents.Client.PlayerEvent.Chat, handler);
+        NetManager.Instance.clientOnConnect = () => connects++;
+
+        // As two taps on the lobby's Create.
+        for (int i = 0; i < 2; i++)
+        {
+            NetManager.Instance.OpenNet(NetManager.NetType.Server, "127.0.0.1", 9002);
+            NetManager.Instance.OpenNet(NetManager.NetType.Client, "127.0.0.1", 9002);
+        }
+        FramesUntil(() => connects > 0);
+        NetManager.Instance.SendOnceToServer(new ChatRequest { ChatData = "once" });
+        FramesUntil(() => chats.Count > 0);
+        Thread.Sleep(200);
+        TestEngine.Frames(0.1f);
+
+        NetManager.Instance.CloseNet(NetManager.NetType.Server);
+        NetManager.Instance.CloseNet(NetManager.NetType.Client);
+        NetManager.Instance.clientOnConnect = null;
+        EventManager.RemoveEventListener(NetEvents.Client.PlayerEvent.Chat, handler);
+        Assert.Equal(1, connects);
+        Assert.Equal(new[] { "once" }, chats);
+    }
 }

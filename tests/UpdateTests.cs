@@ -98,4 +98,35 @@ public class UpdateTests
         Assert.Contains("Check AppConfig Error Invalid bundle name ../x", run.Session(Launcher));
         Assert.False(File.Exists(Path.Combine(run.Data, "x.manifest")));
     }
+
+    [Fact]
+    public void AFailedUpdateEndsSoThatALaterOneRuns()
+    {
+        // The editor-path update of the test process, without the manifest bundle: error 105.
+        TestEngine.Frames(0.1f);
+        BundleManager bundle = FrameworkManager<BundleManager>.Instance;
+        string manifest = Path.Combine(AppContext.BaseDirectory, "AssetBundles", "LinuxPlayer", "LinuxPlayer");
+        Directory.Move(manifest, manifest + ".away");
+        try
+        {
+            bundle.StartUpdateAllBundles();
+            for (int i = 0; i < 300 && bundle.Updating; i++)
+            {
+                TestEngine.Frames(0.02f);
+            }
+        }
+        finally
+        {
+            Directory.Move(manifest + ".away", manifest);
+        }
+        Assert.False(bundle.Updating);
+        Assert.Equal(BundleManager.UpdateResultType.Failed, bundle.UpdateResult);
+
+        bundle.StartUpdateAllBundles();
+        for (int i = 0; i < 300 && bundle.Updating; i++)
+        {
+            TestEngine.Frames(0.02f);
+        }
+        Assert.Equal(BundleManager.UpdateResultType.Successful, bundle.UpdateResult);
+    }
 }

@@ -41,7 +41,7 @@ namespace DB
                 {
                     fields[i] = typeof(T).GetField(row[i].Trim());
                 }
-                // A row may be shorter than the header: a trailing empty cell is not read.
+                // A row may be shorter than the header; an empty cell leaves the field at its default.
                 while (reader.ReadRow(row))
                 {
                     T item = new T();

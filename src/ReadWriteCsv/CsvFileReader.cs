@@ -74,11 +74,11 @@ namespace ReadWriteCsv
                 return false;
             int pos = 0;
             int rows = 0;
-            while (pos < row.LineText.Length)
+            while (pos <= row.LineText.Length)
             {
                 string value;
                 // Special handling for quoted field
-                if (row.LineText[pos] == '"')
+                if (pos < row.LineText.Length && row.LineText[pos] == '"')
                 {
                     // Skip initial quote
                     pos++;
@@ -131,10 +131,12 @@ namespace ReadWriteCsv
                 // Eat up to and including next comma
                 while (pos < row.LineText.Length && row.LineText[pos] != ',')
                     pos++;
-                // After a trailing comma pos reaches the end, so "a,b," yields two fields, not
-                // three. "a,,b" keeps the empty middle field.
+                // A value not ended by a comma is the last; after a trailing comma one more, empty,
+                // value follows, so "a,b," yields three fields. "a,,b" keeps the empty middle field.
                 if (pos < row.LineText.Length)
                     pos++;
+                else
+                    break;
             }
             // Delete any unused items
             while (row.Count > rows)
