@@ -198,7 +198,7 @@ public class FrameworkTests
         Console.SetOut(log);
         GameUtils.Serialize(new PlayerXmlData(), Path.Combine(TestEngine.PersistentPath, "no-such-folder", "PlayerInfo.xml"));
         Console.SetOut(console);
-        Assert.StartsWith("Error: ", log.ToString());
+        Assert.Matches("Error: .*no-such-folder", log.ToString());
     }
 
     [Fact]
