@@ -90,7 +90,7 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
                 m_Client = new AsyncClient(ip, port);
                 CheckClient();
             }
-            else
+            else if (!m_Client.Connected)
             {
                 m_Client.Connect();
             }
