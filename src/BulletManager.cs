@@ -113,8 +113,9 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
                 q = GameUtils.GetValue<Quaternion>(objs, "BI.Rotation");
             }
         }
-        // The unit is used without a null check, so the uid must belong to a live unit.
+        // A burst's later shots find no unit once the shooter has left the map, and make no bullet.
         GameUnit gameUnit = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(uid);
+        if (gameUnit == null) return;
         BulletItem bullet = CreateBullet(dbGun, startPosition, gameUnit.uid, null, gameUnit.attack);
         bullet.gameObject.transform.rotation = q;
         OffsetAngle(dbGun, bullet.gameObject);
@@ -328,6 +329,7 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
     {
         foreach (int item in m_ItemList.Keys)
         {
+            m_ItemList[item].Dispose();
             m_RemoveList.Add(item);
         }
     }

@@ -163,8 +163,8 @@ public class FPSPlayerController : BasePlayerController
         m_BulletCount = 0;
         m_UiPostion = Vector3.zero;
 
-        // Pending reload timers are cancelled so their callbacks never run against the cleared
-        // fields above.
+        // Pending reload and fx timers are cancelled so their callbacks never run against the
+        // cleared fields above.
         if (m_CdTimeId != 0)
         {
             TimeManager.Remove(m_CdTimeId);
@@ -176,6 +176,7 @@ public class FPSPlayerController : BasePlayerController
             TimeManager.Remove(m_ReloadTimeId);
         }
         m_ReloadTimeId = 0;
+        TimeManager.Remove(m_FxTimeId);
         m_FxTimeId = 0;
 
         Destroy(this);
@@ -190,13 +191,12 @@ public class FPSPlayerController : BasePlayerController
             return;
         }
         DBGun _curGun = m_CurGun;
-        // The same zero check gates each shot, but nothing shown sets m_BulletCD above zero, so
-        // only the cd timer touches it.
-        if (m_BulletCD == 0)
+        // m_BulletCD is the time the gun may fire again, and a shot needs a bullet in the clip.
+        // Held fire repeats on a timer of the same cd, whose ticks fall on fixed steps and may
+        // come up to two steps short of cd apart, so a shot that early still goes.
+        if (Time.time >= m_BulletCD - 2 * Time.fixedDeltaTime && m_BulletCount > 0)
         {
-            TimeManager.Add(_curGun.cd, () => {
-                m_BulletCD = 0;
-            });
+            m_BulletCD = Time.time + _curGun.cd;
             // A burst fires successionNumber shots successionInterval apart, each skipped once the
             // clip is empty, so a burst never reaches past a reload.
             if (_curGun.successionNumber > 1)
@@ -340,13 +340,12 @@ public class FPSPlayerController : BasePlayerController
         {
             GameUnit _targetUnit = _rayHit.collider.GetComponentInParent<GameUnit>();
             bool _isMonster = false;
-            // A live unit of any type clears the null report, but only a Monster sends its uid, so
-            // aiming at a live non-monster sends no event at all.
+            // Only a live Monster sends its uid; any other unit clears the sight target.
             if (_targetUnit != null && _targetUnit.IsLive())
             {
-                _isMonster = true;
                 if (_targetUnit.unitType == UnitType.Monster)
                 {
+                    _isMonster = true;
                     EventManager.TriggerEvent<string>("Battle.Player.Sight.Target", _targetUnit.uid);
                 }
             }

@@ -56,9 +56,8 @@ public class FSMMachine
             return;
         }
 
-        // The duplicate check compares instances. A different instance with an already used ID
-        // makes Dictionary.Add throw.
-        if (_states.ContainsValue(state))
+        // A state whose ID is already used is not added.
+        if (_states.ContainsKey(state.ID))
         {
             Debug.LogError("FSM ERROR: Impossible to add state " + state.ID.ToString() + " because state has already been added");
             return;
@@ -117,11 +116,10 @@ public class FSMMachine
         // Transitioning to the current ID does nothing, so a state cannot re-enter itself this
         // way.
         if (goal == _currentStateID) return;
-        // The ID is stored before the lookup. An unknown goal changes CurrentStateID while
-        // CurrentState and its Enter/Exit stay untouched.
-        _currentStateID = goal;
+        // An unknown goal leaves the current state and its ID as they are.
         if (_states.ContainsKey(goal))
         {
+            _currentStateID = goal;
             // The same args are passed to the old state's Exit and the new state's Enter.
             if (_currentState != null) _currentState.Exit(_owner, args);
             _currentState = _states[goal];

@@ -80,6 +80,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 			m_MapXmlData = CommonData.GetMapXml(CommonData.MapName);
 			m_IsAuto = m_MapXmlData.isAuto;
 			m_IsMove = m_MapXmlData.isMove;
+			m_ModeType = m_MapXmlData.modeType;
 			m_NetType = m_MapXmlData.netType;
 
 			m_MapCampType = m_MapXmlData.mapCampType;
@@ -149,6 +150,11 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		
 		m_UnitList.Clear();
 		m_UnitCount = 0;
+
+		// The next map counts its kills from zero.
+		m_KillCount = 0;
+		m_KillIdList.Clear();
+		m_KillIdAndCountList.Clear();
 	}
 
 	public void InitMap()
@@ -540,6 +546,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		GameObject effectItem = null;
 		effectItem = LoadGameObject(name, "Prefabs/$Fx/");
 		effectItem.name = name;
+		// An effect taken back from the cache is inactive.
+		effectItem.SetActive(true);
 		if (parent == null)
 		{
 			AddFxRoot(effectItem);
@@ -751,7 +759,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 	public void UnitSelfSetPosition(string uid, string pos)
 	{
 		var unit1 = GetUnitByUid(uid);
-		if (unit1.groupParent != null)
+		if (unit1 != null && unit1.groupParent != null)
 		{
 			var v3 = GameUtils.GetVector3FromString(pos);
 			unit1.transform.localPosition = v3;
@@ -762,7 +770,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 	public void UnitSelfSetPoint(string uid, string tag)
 	{
 		var unit = GetUnitByUid(uid);
-		if (unit.groupParent != null)
+		if (unit != null && unit.groupParent != null)
 		{
 			var goParent = GetUnitByUid(unit.groupParent);
 			if (goParent != null)
@@ -860,6 +868,15 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 				if (m_MapXmlData.endConditions != null)
 				{
 					int conditionNum = 0;
+					// Each death counts once for the id, however many conditions read it.
+					if (m_KillIdAndCountList.ContainsKey(id))
+					{
+						m_KillIdAndCountList[id]++;
+					}
+					else
+					{
+						m_KillIdAndCountList.Add(id, 1);
+					}
 					foreach (var condition in m_MapXmlData.endConditions)
 					{
 						switch (condition.conditionType)
@@ -893,15 +910,6 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								}
 								break;
 							case UnitConditionType.KillIdAndCount:
-								if (m_KillIdAndCountList.ContainsKey(id))
-								{
-									m_KillIdAndCountList[id]++;
-								}
-								else
-								{
-									m_KillIdAndCountList.Add(id, 1);
-								}
-								
 								// The value has the form "id,count". "7,3" is met once id 7 has
 								// died three or more times.
 								var args = condition.value.Split(',');

@@ -321,6 +321,7 @@ public class PVPPlayerController : BasePlayerController
         }
 
         m_ReloadTimeId = 0;
+        TimeManager.Remove(m_FxTimeId);
         m_FxTimeId = 0;
         m_Model = null;
         m_WeaponModelList.Clear();
@@ -412,13 +413,12 @@ public class PVPPlayerController : BasePlayerController
             }
         }
         DB.DBGun dbGun = curDBGun;
-        // A gun fires only when m_BulletCD is 0.
-        if (m_BulletCD == 0)
+        // m_BulletCD is the time the gun may fire again, and a shot needs a bullet in the clip.
+        // Held fire repeats on a timer of the same cd, whose ticks fall on fixed steps and may
+        // come up to two steps short of cd apart, so a shot that early still goes.
+        if (Time.time >= m_BulletCD - 2 * Time.fixedDeltaTime && m_BulletCount > 0)
         {
-            TimeManager.Add(dbGun.cd, () =>
-            {
-                m_BulletCD = 0;
-            }, TimeManager.TimeType.Normal);
+            m_BulletCD = Time.time + dbGun.cd;
 
             // Burst guns fire successionNumber shots, successionInterval apart, and each shot
             // checks for ammo so a burst ends early when the clip runs out.
@@ -661,12 +661,10 @@ public class PVPPlayerController : BasePlayerController
                 {
                     if (unit.IsLive())
                     {
-                        isTarget = true;
                         //怪物或者阵营不相同则是目标
                         if (unit.unitType == GameEditor.UnitType.Monster || unit.campType != m_GameUnit.campType)
                         {
-                            // A live ally under the sight counts as a target, so no null is sent
-                            // for it, yet it is not reported as a sight target either.
+                            isTarget = true;
                             EventManager.TriggerEvent("Battle.Player.Sight.Target", unit.uid);
                         }
                     }

@@ -213,8 +213,13 @@ public class Timer : IDisposable
             if(interval > 0)
             {
                 // Catches up on missed ticks. With interval 0.5, startTime 10, delay 0 and time
-                // 11.2, count2 is 2, so a count of 0 means two calls in one update.
+                // 11.2, count2 is 2, so a count of 0 means two calls in one update. A counted
+                // timer catches up no further than its total.
                 int count2 = Mathf.FloorToInt((float)(time - delay - startTime) / (float)interval);
+                if(total != -1 && count2 > total)
+                {
+                    count2 = total;
+                }
                 for(int i = 0;i < count2 - count;i ++)
                 {
                     if(onCallback != null)
@@ -223,9 +228,8 @@ public class Timer : IDisposable
                     }
                 }
 
-                // Compares the count from before this update, so removal comes one update after
-                // the last tick. A total of -1 never ends.
-                if(count >= total && total != -1)
+                // Removal is queued in the update of the last tick. A total of -1 never ends.
+                if(count2 >= total && total != -1)
                 {
                     TimeManager.Remove(id);
                 }

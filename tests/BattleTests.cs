@@ -165,6 +165,8 @@ public class BattleTests
             // The count passes 1 before id 20 dies, and still counts when it does.
             new { conditions = "<endCondition conditionType=\"KillCount\" value=\"1\"/><endCondition conditionType=\"KillId\" value=\"20\"/>", end = 2 },
             new { conditions = "<endCondition conditionType=\"KillIdAndCount\" value=\"10,2\"/><endCondition conditionType=\"KillId\" value=\"20\"/>", end = 4 },
+            // Two counted ids: each death counts once.
+            new { conditions = "<endCondition conditionType=\"KillIdAndCount\" value=\"10,1\"/><endCondition conditionType=\"KillIdAndCount\" value=\"20,2\"/>", end = 3 },
         };
         foreach (var c in cases)
         {
@@ -182,6 +184,23 @@ public class BattleTests
                     }
                 }
             }
+        }
+    }
+
+    [Fact]
+    public void AResetMapCountsItsKillsFromZero()
+    {
+        using (TestMap test = new TestMap("<endCondition conditionType=\"KillCount\" value=\"2\"/>"))
+        {
+            GameUnit first = test.Create(10, 0, 5);
+            first.GetDamage(first.hp, "player");
+            TestEngine.Frames(1.2f);
+            test.map.Reset();
+            UnityEngine.Object.Destroy(BaseWindow<FPSWindow>.Instance.gameObject);
+            GameUnit again = test.Create(10, 0, 5);
+            again.GetDamage(again.hp, "player");
+            TestEngine.Frames(1.2f);
+            Assert.Null(test.victory);
         }
     }
 
@@ -247,6 +266,74 @@ public class BattleTests
             Assert.True(looping.isSequence);
             looping.GetDamage(10, "player");
             Assert.False(looping.isSequence);
+        }
+    }
+
+    [Fact]
+    public void AMonsterTurnsWhereItStandsAndLetsADeadOrGoneTargetGo()
+    {
+        using (TestMap test = new TestMap())
+        {
+            GameUnit turner = test.Create(1, 0, 0, null, "<actionSequence sequenceType=\"ForceOnce\"><node type=\"Rotation\" value=\"0,90,0\"/><node type=\"WaitForSeconds\" value=\"100\"/></actionSequence>");
+            // A dead target still on the map, with no other threat listed.
+            GameUnit dead = test.Create(2, 10, 1.5f);
+            dead.hp = 0;
+            GameUnit attacker = test.Create(3, 10, 0, (data) => data.attackType = UnitAttackType.Active);
+            attacker.isSequence = false;
+            attacker.threatList.Clear();
+            attacker.threatId = dead.id;
+            // Sent to attack a unit that has left the map, then given one further off.
+            GameUnit far = test.Create(4, 20, 10);
+            GameUnit hunter = test.Create(5, 20, 0, (data) => data.attackType = UnitAttackType.Active);
+            hunter.isSequence = false;
+            hunter.threatId = 99;
+            (hunter.ComAIUnit as ComAIMonster).ChangeState(FSM.FSMAIMonster.MonsterState.Attack);
+            hunter.threatId = far.id;
+
+            TestEngine.Frames(3f);
+            Assert.Equal(Vector3.zero, turner.transform.position);
+            Assert.InRange(turner.transform.eulerAngles.y, 89f, 91f);
+            Assert.Equal(0, attacker.threatId);
+            Assert.True(hunter.transform.position.z > 1);
+        }
+    }
+
+    [Fact]
+    public void ABurstOfAShooterThatLeftStopsAClearUnloadsBulletsAndACachedEffectShows()
+    {
+        using (TestMap test = new TestMap())
+        {
+            GameUnit player = test.Create(1, 0, 0);
+            player.unitType = UnitType.Player;
+            typeof(MapManager).GetField("m_MainPlayerUnit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(test.map, player);
+            if (CommonData.GetGun(9100) == null)
+            {
+                DBManager.GetDataList<DBGun>().Add(new DBGun
+                {
+                    id = 9100, type = 1, damage = 5, speed = 20, duration = 3, successionNumber = 3, successionInterval = 0.1f,
+                    onceNumber = 1, bulletModel = "bullet_1", holeModel = "hole_1"
+                });
+            }
+            EventManager.TriggerEvent("Battle.Bullet.Trigger", player.uid, 9100, new object[] { "BI.Position", new Vector3(0, 1, 0), "BI.Rotation", Quaternion.identity });
+            // The shooter leaves the map before the burst's later shots; the other timers go on.
+            test.map.UnitList[player.uid] = null;
+            int later = 0;
+            TimeManager.Add(0.3f, () => later++);
+            TestEngine.Frames(0.5f);
+            Assert.Equal(1, later);
+
+            GameObject bullet = FrameworkManager<SceneManager>.Instance.effectRoot.transform.Find("bullet_1").gameObject;
+            Assert.True(bullet.activeSelf);
+            SingletonMonoBehaviour<BulletManager>.Instance.ClearHandler();
+            TestEngine.Frames(0.05f);
+            Assert.False(bullet.activeSelf);
+
+            GameObject hole = test.map.CreateFx("hole_1", null, Vector3.zero);
+            test.map.UnloadGameObject(hole);
+            hole = test.map.CreateFx("hole_1", null, Vector3.zero);
+            Assert.True(hole.activeSelf);
+            test.map.UnloadGameObject(hole);
+            UnityEngine.Object.Destroy(player.gameObject);
         }
     }
 }

@@ -47,6 +47,15 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void ACountedTimerFasterThanTheFixedStepFiresItsCountOnly()
+    {
+        int fired = 0;
+        TimeManager.Add(0.01f, 3, () => fired++);
+        TestEngine.Frames(0.5f);
+        Assert.Equal(3, fired);
+    }
+
+    [Fact]
     public void EventsReachTheirListenersEvenWhenOneIsRemovedDuringDispatch()
     {
         var calls = new List<string>();

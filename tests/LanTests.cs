@@ -76,6 +76,9 @@ public class LanTests
             Assert.Contains((player == alice ? "Alice" : "Bob") + "/Node/FirstPerson/@MainCamera", units);
             Assert.Contains("Team/Count \"1/5\"", player.Until("show", "Team/Count "));
         }
+        // Three taps in three frames fire one pull: a pistol shot or a rifle's burst of three.
+        bob.Send("click Button/Bullet\nclick Button/Bullet\nclick Button/Bullet\nwait 0.5");
+        Assert.Matches("Bullet/Text \"(11|27)\"", bob.Until("show Button/Bullet/Text", "Bullet/Text \""));
     }
 
     [Fact]

@@ -104,6 +104,22 @@ public class LevelTests
     }
 
     [Fact]
+    public void TapsFasterThanTheGunsCdFireOnceAndHeldFireKeepsItsRate()
+    {
+        using PlayerRun run = new PlayerRun();
+        Directory.CreateDirectory(run.Data);
+        File.WriteAllText(Path.Combine(run.Data, "PlayerInfo.xml"), Key);
+        // Three taps in three frames, then the trigger held 0.45 s, with each gun, turned away from the monsters.
+        string fire = "show Button/Bullet/Text\n" + Repeat("click Button/Bullet\n", 3) + "wait 0.3\nshow Button/Bullet/Text\n"
+            + "down Button/Bullet\nwait 0.45\nup Button/Bullet\nwait 0.3\nshow Button/Bullet/Text\n";
+        string output = run.Session(PlayerTests.FirstMenu + Level + "aim 1080 0\n" + fire + "click Button/Gun\nwait 0.5\n" + fire);
+        int[] ammo = output.Split('\n').Where(l => l.Contains("Button/Bullet/Text")).Select(l => int.Parse(l.Split('"')[1])).ToArray();
+        // The pistol (cd 0.3) fires at 0 and 0.3 s while held, the rifle (cd 0.1) a burst of three every 0.1 s.
+        int[] pistol = { 12, 11, 9 }, rifle = { 30, 27, 12 };
+        Assert.Equal(ammo[0] == 12 ? pistol.Concat(rifle) : rifle.Concat(pistol), ammo);
+    }
+
+    [Fact]
     public void GunSwitchReloadGrenadeAndWalking()
     {
         using PlayerRun run = new PlayerRun();

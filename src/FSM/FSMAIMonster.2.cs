@@ -69,6 +69,8 @@ namespace FSM
                         ai.GameUnit.targetRotation = Vector3.zero;
                         isArrive = true;
                     }
+                    // The value is an angle, so the unit turns where it stands.
+                    pos = ai.GameUnit.transform.position;
                 }
             }
             else

@@ -31,7 +31,7 @@ namespace FSM
 
         /// <summary>
         /// The threat id is resolved through its uid. If the unit no longer exists, no attack
-        /// starts and the state stays here with nothing pending.
+        /// starts and the unit goes back to Idle.
         /// </summary>
         private void AttackHandler(object owner)
         {
@@ -72,8 +72,9 @@ namespace FSM
                         else
                         {
                             // When the current target has died, the first live unit in the threat
-                            // list becomes the new threat. The loop resets enemy each time, so
-                            // that it stays null if none is found.
+                            // list becomes the new threat. enemy stays null if none is found,
+                            // an empty list included.
+                            enemy = null;
                             foreach (var item in ai.GameUnit.threatList)
                             {
                                 enemy = MapManager.Instance.GetUnitById(item.Key);
@@ -96,6 +97,10 @@ namespace FSM
                         }
                     }
                 });
+            }
+            else
+            {
+                ai.ChangeState(FSMAIMonster.MonsterState.Idle);
             }
         }
 
