@@ -868,7 +868,12 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 				if (m_MapXmlData.endConditions != null)
 				{
 					int conditionNum = 0;
-					// Each death counts once for the id, however many conditions read it.
+					// Only monsters add to the kill count; items do not.
+					if (unitGo.unitType == UnitType.Monster)
+					{
+						m_KillCount++;
+					}
+					// Each death counts once, however many conditions read it.
 					if (m_KillIdAndCountList.ContainsKey(id))
 					{
 						m_KillIdAndCountList[id]++;
@@ -898,11 +903,6 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								}
 								break;
 							case UnitConditionType.KillCount:
-								// Only monsters add to the kill count; items do not.
-								if (unitGo.unitType == UnitType.Monster)
-								{
-									m_KillCount++;
-								}
 								// Like the other goals, it stays met once the count is reached.
 								if (int.Parse(condition.value) <= m_KillCount)
 								{

@@ -167,6 +167,7 @@ public class BattleTests
             new { conditions = "<endCondition conditionType=\"KillIdAndCount\" value=\"10,2\"/><endCondition conditionType=\"KillId\" value=\"20\"/>", end = 4 },
             // Two counted ids: each death counts once.
             new { conditions = "<endCondition conditionType=\"KillIdAndCount\" value=\"10,1\"/><endCondition conditionType=\"KillIdAndCount\" value=\"20,2\"/>", end = 3 },
+            new { conditions = "<endCondition conditionType=\"KillCount\" value=\"3\"/><endCondition conditionType=\"KillCount\" value=\"4\"/>", end = 4 },
         };
         foreach (var c in cases)
         {
@@ -295,6 +296,22 @@ public class BattleTests
             Assert.InRange(turner.transform.eulerAngles.y, 89f, 91f);
             Assert.Equal(0, attacker.threatId);
             Assert.True(hunter.transform.position.z > 1);
+        }
+    }
+
+    [Fact]
+    public void ARangeNodeSkipsTheEntryThatADeadUnitLeaves()
+    {
+        using (TestMap test = new TestMap())
+        {
+            GameUnit dead = test.Create(1, 30, 30);
+            dead.GetDamage(dead.hp, "player");
+            TestEngine.Frames(1.2f);
+            GameUnit player = test.Create(2, 0, 2);
+            player.unitType = UnitType.Player;
+            GameUnit waiter = test.Create(3, 0, 0, null, "<actionSequence sequenceType=\"ForceOnce\"><node type=\"WaitRangeTriggerIn\" value=\"5\"/><node type=\"Rotation\" value=\"0,90,0\"/><node type=\"WaitForSeconds\" value=\"100\"/></actionSequence>");
+            TestEngine.Frames(3f);
+            Assert.InRange(waiter.transform.eulerAngles.y, 89f, 91f);
         }
     }
 

@@ -523,7 +523,7 @@ namespace FSM
                         float range1 = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
+                            if (item.Value != null && item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
                             UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= range1)
                             {
                                 ai.PlayNode();
@@ -535,7 +535,7 @@ namespace FSM
                         range = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
+                            if (item.Value != null && item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
                             UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= range)
                             {
                                 ai.PlayNode();
@@ -547,18 +547,16 @@ namespace FSM
                         range = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
-                            // Only the first live Player found is counted, because of the break
-                            // below. The node advances when that unit is at or beyond the range.
-                            // With no live Player both counts stay 0, and 0 >= 0 advances at
-                            // once.
-                            if (item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player)
+                            // Every live Player is counted; dead units leave null entries. The
+                            // node advances when all of them are at or beyond the range. With no
+                            // live Player both counts stay 0, and 0 >= 0 advances at once.
+                            if (item.Value != null && item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player)
                             {
                                 peopleCount += 1;
                                 if (UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) >= range)
                                 {
                                     peopleTargetCount += 1;
                                 }
-                                break;
                             }
                         }
                         if (peopleTargetCount >= peopleCount)
