@@ -204,9 +204,9 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
 
             if (state == 6)
             {
-                m_TempSend = new byte[(int)((float)bytes.Length * 1.5f)];
+                m_TempSend = new byte[(int)(bytes.Length * 1.5f)];
                 Buffer.BlockCopy(bytes, 0, m_TempSend, 0, bytes.Length);
-                Buffer.BlockCopy(bytes, 0, m_TempSend, bytes.Length, (int)((float)bytes.Length * 0.5f));
+                Buffer.BlockCopy(bytes, 0, m_TempSend, bytes.Length, (int)(bytes.Length * 0.5f));
             }
 
             if (state == 7)
