@@ -2,12 +2,12 @@ using System;
 
 /// <summary>
 /// Each constructor sets only its own fields, and the rest stay null. A handler must check which of
-/// msg, sessions or datagram is set before reading it.
+/// msg, session or datagram is set before reading it.
 /// </summary>
 public class AsyncEventArgs : EventArgs
 {
     public string msg;
-    public Session sessions;
+    public Session session;
     public byte[] datagram;
 
     public AsyncEventArgs(string msg)
@@ -18,14 +18,14 @@ public class AsyncEventArgs : EventArgs
 
     public AsyncEventArgs(Session session)
     {
-        this.sessions = session;
+        this.session = session;
         this.IsHandled = false;
     }
 
     public AsyncEventArgs(string msg, Session session)
     {
         this.msg = msg;
-        this.sessions = session;
+        this.session = session;
         this.IsHandled = false;
     }
 

@@ -398,7 +398,7 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
         m_Server.DataReceived += (object sender, System.EventArgs e) =>
         {
             AsyncEventArgs args = e as AsyncEventArgs;
-            Disassembly(args.sessions.RecvData, args.sessions.ID);
+            Disassembly(args.session.RecvData, args.session.ID);
         };
 
         m_Server.ClientConnected += (object sender, AsyncEventArgs e) =>
