@@ -319,10 +319,6 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
         }
 
         bymessage = msg;
-        len = msg.Length;
-
-        byte[] bypackage = new byte[len];
-        Array.Copy(bymessage, 0, bypackage, 0, len);
 
         //获取总长度
         byte[] byLen = new byte[4];
@@ -419,14 +415,13 @@ public class NetManager : SingletonMonoBehaviour<NetManager>
         // Zero-length datagrams are ignored; only non-empty ones are queued for UpdateEvent.
         m_Client.DatagramReceived += (object sender, AsyncEventArgs e) =>
         {
-            AsyncEventArgs args = e;
-            if (args.datagram.Length == 0)
+            if (e.datagram.Length == 0)
             {
 
             }
             else
             {
-                AddEvent(EventType.Received, args.datagram);
+                AddEvent(EventType.Received, e.datagram);
             }
 
         };
