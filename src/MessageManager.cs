@@ -53,23 +53,23 @@ public class MessageManager : Singleton<MessageManager>
 
     private void AddRequest<T>(MessageParser<T> parser, Action<string, T> handler) where T : IMessage<T>
     {
-        NetManager.Instance.AddCallback(typeof(T), (Action<string, byte[]>)((sessionId, bytes) =>
+        NetManager.Instance.AddCallback(typeof(T), (sessionId, bytes) =>
         {
             if (m_IsRequest)
             {
                 handler(sessionId, parser.ParseFrom(bytes));
             }
-        }));
+        });
     }
 
     private void AddResponse<T>(MessageParser<T> parser, string eventName) where T : IMessage<T>
     {
-        NetManager.Instance.AddCallback(typeof(T), (Action<byte[]>)((bytes) =>
+        NetManager.Instance.AddCallback(typeof(T), (bytes) =>
         {
             if (m_IsResponse)
             {
                 EventManager.TriggerEvent<T>(eventName, parser.ParseFrom(bytes));
             }
-        }));
+        });
     }
 }
