@@ -9,7 +9,7 @@ using Xunit;
 static class TestEngine
 {
     public static readonly string PersistentPath = Path.Combine(Path.GetTempPath(), "fps-tests-" + Guid.NewGuid().ToString("N"));
-    static bool m_BundlesReady;
+    static bool s_BundlesReady;
 
     static TestEngine()
     {
@@ -31,7 +31,7 @@ static class TestEngine
     /// </summary>
     public static void LoadBundles()
     {
-        if (m_BundlesReady)
+        if (s_BundlesReady)
         {
             return;
         }
@@ -43,6 +43,6 @@ static class TestEngine
         }
         Assert.False(bundle.Updating);
         Assert.Equal(BundleManager.UpdateResultType.Successful, bundle.UpdateResult);
-        m_BundlesReady = true;
+        s_BundlesReady = true;
     }
 }
