@@ -193,7 +193,7 @@ public class CustomScrollPanel : MonoBehaviour, IDisposable
 
         // The pool is empty, so clone under the container, reset the transform, and leave it
         // inactive for the caller to place and show.
-        GameObject node = GameObject.Instantiate(m_TemplateNode) as GameObject;
+        GameObject node = GameObject.Instantiate(m_TemplateNode);
         node.transform.SetParent(m_Container, false);
         node.transform.localPosition = Vector3.zero;
         node.transform.localEulerAngles = Vector3.zero;

@@ -103,7 +103,7 @@ public class MainMenuBlePanel : BasePanel
             // equality check.
             if (name == "talbelio" || name.Contains("talbelio"))
             {
-                GameObject node = Object.Instantiate(m_TempBleNode, m_TempBleNode.transform.parent) as GameObject;
+                GameObject node = Object.Instantiate(m_TempBleNode, m_TempBleNode.transform.parent);
                 node.name = name;
                 node.SetActive(true);
                 Text txt = node.GetComponentInChildren<Text>();
