@@ -65,7 +65,7 @@ public class FPSInfoBarPanel : BasePanel
             }
 
             item.transform.SetParent(m_tempItem.transform.parent, false);
-            item.name = uid.ToString();
+            item.name = uid;
             red = item.FindChild("Red");
             green = item.FindChild("Green");
             sight = item.FindChild("Sight");

@@ -70,7 +70,7 @@ public class FPSMinimapPanel : BasePanel
             }
 
             item.transform.SetParent(m_TempNode.transform.parent, false);
-            item.name = uid.ToString();
+            item.name = uid;
             item.SetActive(false);
             item.transform.localScale = scale;
 
