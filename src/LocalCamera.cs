@@ -93,7 +93,6 @@ public class LocalCamera : MonoBehaviour
         sendTex.Apply();
         RenderTexture.active = otherRT;
         byte[] bytes = sendTex.EncodeToPNG();
-        string str = bytes.ToString();
         Debug.Log(bytes.Length);
         return sendTex;
     }
@@ -109,8 +108,7 @@ public class LocalCamera : MonoBehaviour
         sendTex.ReadPixels(new Rect(0, 0, selfRT.width, selfRT.height), 0, 0);
         sendTex.Apply();
         RenderTexture.active = otherRT;
-        byte[] bytes = sendTex.EncodeToPNG();
-        return bytes;
+        return sendTex.EncodeToPNG();
     }
 
     private void Update()
