@@ -36,7 +36,7 @@ public class FPSControlPanel : BasePanel
 
 	// states
 	private Text m_TimeTxt;
-	private GameObject m_TeanNode;
+	private GameObject m_TeamNode;
 	private Text m_RoundTxt;
 	private Text m_Team1Txt;
 	private Text m_Team2Txt;
@@ -114,8 +114,8 @@ public class FPSControlPanel : BasePanel
 		damageImg = MyGetComponent<Image>("Damage");
 
 		m_TimeTxt = MyGetComponent<Text>("TopElements/Statistics/Timer");
-		m_TeanNode = MyFindChild("TopElements/Statistics/Team");
-		m_TeanNode.SetActive(false);
+		m_TeamNode = MyFindChild("TopElements/Statistics/Team");
+		m_TeamNode.SetActive(false);
 		m_RoundTxt = MyGetComponent<Text>("TopElements/Statistics/Team/Count");
 		m_Team1Txt = MyGetComponent<Text>("TopElements/Statistics/Team/Count1");
 		m_Team2Txt = MyGetComponent<Text>("TopElements/Statistics/Team/Count2");
@@ -346,7 +346,7 @@ public class FPSControlPanel : BasePanel
 			TeamListHandler(m_Team2List, total, live);
 		}
 
-		m_TeanNode.SetActive(true);
+		m_TeamNode.SetActive(true);
 	}
 
 	/// <summary>
@@ -680,11 +680,11 @@ public class FPSControlPanel : BasePanel
 
 		damageImg.gameObject.SetActive(true);
 		damageImg.color = new Color(0, 0, 0, 0);
-		float col = 0; ;
+		float alpha = 0;
 		m_FadeTimeId = TimeManager.Add(0.05f, 20, () =>
 		{
-			col += 0.05f;
-			damageImg.color = new Color(0, 0, 0, col);
+			alpha += 0.05f;
+			damageImg.color = new Color(0, 0, 0, alpha);
         });
 		
 		m_MissionTimeId = TimeManager.Add(2, () => {
