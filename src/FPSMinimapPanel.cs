@@ -153,9 +153,9 @@ public class FPSMinimapPanel : BasePanel
         GameObject item = null;
         GameObject player = SingletonMonoBehaviour<MapManager>.Instance.MainPlayerUnit.gameObject;
         Vector3 pos;
-        Vector3 worldPos = Vector3.zero;
+        Vector3 playerPos = Vector3.zero;
 
-        worldPos = player.transform.localPosition;
+        playerPos = player.transform.localPosition;
 
         foreach (var pair in SingletonMonoBehaviour<MapManager>.Instance.GetUnitList())
         {
@@ -171,7 +171,7 @@ public class FPSMinimapPanel : BasePanel
                     item.SetActive(pair.Value.hp > 0);
                     // The world x/z offset from the player becomes minimap x/y. For example, a
                     // unit at (10,0,5) with the player at (4,0,2) sits at (6,3).
-                    item.transform.localPosition = new Vector3(pos.x - worldPos.x, pos.z - worldPos.z, 0);
+                    item.transform.localPosition = new Vector3(pos.x - playerPos.x, pos.z - playerPos.z, 0);
                 }
             }
         }
