@@ -55,10 +55,10 @@ public class MainMenuWindow : BaseWindow<MainMenuWindow>
         FrameworkManager<SoundManager>.Instance.PlayBGM("m_ingame_02_velnelor");
     }
 
-    private void OnModeHandler(int tpye)
+    private void OnModeHandler(int type)
     {
         SetPanelShow(2);
-        levelPanel.SetMode(tpye);
+        levelPanel.SetMode(type);
     }
 
     private void OnTeamHandler()
@@ -71,12 +71,12 @@ public class MainMenuWindow : BaseWindow<MainMenuWindow>
         SetPanelShow(1);
     }
 
-    private void SetPanelShow(int num)
+    private void SetPanelShow(int index)
     {
-        modePanel.gameObject.SetActive(num == 1);
-        levelPanel.gameObject.SetActive(num == 2);
-        teamPanel.gameObject.SetActive(num == 3);
-        if (num == 3)
+        modePanel.gameObject.SetActive(index == 1);
+        levelPanel.gameObject.SetActive(index == 2);
+        teamPanel.gameObject.SetActive(index == 3);
+        if (index == 3)
         {
             teamPanel.Open();
         }
