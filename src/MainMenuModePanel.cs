@@ -41,22 +41,22 @@ public class MainMenuModePanel : BasePanel
         m_NameTxt = MyGetComponent<Text>("Info/Name/Text");
         m_BleState = MyFindChild("Menu/Button/State");
 
-        // Config format is "open,type,mode,state" records joined by ';'; a record with fewer than
+        // Config format is "id,type,open,mode" records joined by ';'; a record with fewer than
         // four fields throws.
         string modeVal = CommonData.GetParam("mainmenu_modelist");
         string[] modeData = modeVal.Split(';');
 
-        List<string> openList = new List<string>();
+        List<string> idList = new List<string>();
         List<string> typeList = new List<string>();
+        List<string> openList = new List<string>();
         List<string> modeList = new List<string>();
-        List<string> stateList = new List<string>();
         foreach (var item in modeData)
         {
             var data = item.Split(',');
-            openList.Add(data[0]);
+            idList.Add(data[0]);
             typeList.Add(data[1]);
-            modeList.Add(data[2]);
-            stateList.Add(data[3]);
+            openList.Add(data[2]);
+            modeList.Add(data[3]);
         }
 
         for (int i = 0; i < modeData.Length; i++)
@@ -64,11 +64,9 @@ public class MainMenuModePanel : BasePanel
             //模式选择
             m_ModeList.Add(MyGetComponent<Button>(string.Format("ScrollView/Viewport/Content/Mode/{0}", i + 1)));
             // Always true once parsing succeeds, since all four lists get one entry per record.
-            if (i<typeList.Count && i < modeList.Count && i<stateList.Count)
+            if (i<typeList.Count && i < openList.Count && i<modeList.Count)
             {
-                // Arguments are passed in a different order than the parameter names: the third
-                // field goes to mode and the fourth, compared to "1", to open.
-                SetModeClick(m_ModeList[i].gameObject, typeList[i],modeList[i] == "1",stateList[i]);
+                SetModeClick(m_ModeList[i].gameObject, typeList[i],openList[i] == "1",modeList[i]);
             }
         }
         // Six button slots are fetched, but only indexes 0 to 3 have actions; the others do
