@@ -48,8 +48,8 @@ public class MainMenuBlePanel : BasePanel
         SDKManager.Instance.Init();
         SDKManager.Instance.onBleList = OnBleList;
         // Subscribed with += and removed with -= in Dispose, so the mode panel's handler stays.
-        m_OnState = (f)=> {
-            m_BleState.SetActive(f);
+        m_OnState = (connected)=> {
+            m_BleState.SetActive(connected);
         };
         SDKManager.Instance.onState += m_OnState;
         m_BleState.SetActive(SDKManager.isConnected);
@@ -116,24 +116,24 @@ public class MainMenuBlePanel : BasePanel
 
     private void SetBleClick(GameObject go,string state,string address,string self)
     {
-        GameObject self1 = go.FindChild("1");
-        GameObject state2 = go.FindChild("2");
-        GameObject state3 = go.FindChild("3");
-        self1.SetActive(false);
-        state2.SetActive(false);
-        state3.SetActive(false);
+        GameObject selfNode = go.FindChild("1");
+        GameObject freeNode = go.FindChild("2");
+        GameObject busyNode = go.FindChild("3");
+        selfNode.SetActive(false);
+        freeNode.SetActive(false);
+        busyNode.SetActive(false);
         // A device flagged as this phone's own takes display priority over its state.
         if (self == "true")
         {
-            self1.SetActive(true);
+            selfNode.SetActive(true);
         }
         else if(state == "0" || state == "10")
         {
-            state2.SetActive(true);
+            freeNode.SetActive(true);
         }
         else
         {
-            state3.SetActive(true);
+            busyNode.SetActive(true);
         }
 
         UIListener.Get(go).onClick += (o) => {

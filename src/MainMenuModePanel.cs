@@ -91,8 +91,8 @@ public class MainMenuModePanel : BasePanel
         };
 
         // Added with += and removed with -= in Dispose, so the Bluetooth panel's handler stays.
-        m_OnState = (f) => {
-            m_BleState.SetActive(f);
+        m_OnState = (connected) => {
+            m_BleState.SetActive(connected);
         };
         SDKManager.Instance.onState += m_OnState;
         m_BleState.SetActive(SDKManager.isConnected);
