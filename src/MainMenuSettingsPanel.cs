@@ -74,15 +74,15 @@ public class MainMenuSettingsPanel : BasePanel
 
         string paramString = CommonData.GetParam("mainmenu_languagelist");
         // Expected format is "value,label;value,label". An entry without a comma throws on
-        // str2[1], and a trailing ';' yields an empty entry that does the same.
-        string[] str1 = paramString.Split(';');
+        // fields[1], and a trailing ';' yields an empty entry that does the same.
+        string[] entries = paramString.Split(';');
         List<string> values = new List<string>();
         List<string> langs = new List<string>();
-        foreach (string str in str1)
+        foreach (string entry in entries)
         {
-            string[] str2 = str.Split(',');
-            values.Add(str2[0]);
-            langs.Add(str2[1]);
+            string[] fields = entry.Split(',');
+            values.Add(fields[0]);
+            langs.Add(fields[1]);
         }
         m_LanguageDrop.ClearOptions();
         m_LanguageDrop.AddOptions(langs);
