@@ -122,17 +122,17 @@ public class MainMenuLevelPanel : BasePanel
         // opened levels, e.g. level 3 with 2 stars shows 3 slots, 2 filled.
         for (int i = 0; i < 5; i++)
         {
-            GameObject s = node.FindChild(string.Format("Star/{0}",i+1));
-            s.SetActive(i<data.level);
+            GameObject slot = node.FindChild(string.Format("Star/{0}",i+1));
+            slot.SetActive(i<data.level);
 
-            Image a = node.GetComponent<Image>(string.Format("Star/{0}/Active", i + 1));
+            Image filled = node.GetComponent<Image>(string.Format("Star/{0}/Active", i + 1));
             if (data.open == 1)
             {
-                a.gameObject.SetActive(i < star);
+                filled.gameObject.SetActive(i < star);
             }
             else
             {
-                a.gameObject.SetActive(false);
+                filled.gameObject.SetActive(false);
             }
         }
         GameObject locked = node.FindChild("Mask/Unlock");
