@@ -201,16 +201,16 @@ public class MainMenuTeamPanel : BasePanel
     public override void Open()
     {
         base.Open();
-        // Only maps of the current map type with open == 1 are listed. list1 and the dropdown
+        // Only maps of the current map type with open == 1 are listed. openMaps and the dropdown
         // options share indexes.
         var list = DBManager.GetDataList<DBMap>();
-        List<DBMap> list1 = new List<DBMap>();
+        List<DBMap> openMaps = new List<DBMap>();
         var textlist = new List<string>();
         foreach (var map in list)
         {
             if (map.type == CommonData.mapType && map.open == 1)
             {
-                list1.Add(map);
+                openMaps.Add(map);
                 textlist.Add(CommonData.GetText(map.mission));
             }
         }
@@ -218,13 +218,13 @@ public class MainMenuTeamPanel : BasePanel
         m_MapDropdown.AddOptions(textlist);
         m_MapDropdown.value = 0;
 
-        // Throws when no map matches, since list1 is then empty.
-        m_LevelId = list1[m_MapDropdown.value].xml.ToString();
-        // Captures this call's list1, so each Open rebinds the handler to the latest filtered
+        // Throws when no map matches, since openMaps is then empty.
+        m_LevelId = openMaps[m_MapDropdown.value].xml.ToString();
+        // Captures this call's openMaps, so each Open rebinds the handler to the latest filtered
         // list.
         UIListener.Get(m_MapDropdown).onSelect = (go) =>
         {
-            m_LevelId = list1[m_MapDropdown.value].xml.ToString();
+            m_LevelId = openMaps[m_MapDropdown.value].xml.ToString();
         };
     }
 
@@ -341,12 +341,12 @@ public class MainMenuTeamPanel : BasePanel
         SetRoomShow(false);
     }
 
-    private void SelectTeam(int num)
+    private void SelectTeam(int teamId)
     {
         var request = new TeamStateRequest();
         request.UserData = CommonData.GetUserData();
         request.StateType = NetMessage.Team.Types.StateType.Select;
-        request.TeamId = num;
+        request.TeamId = teamId;
         NetManager.Instance.SendOnceToServer(request);
     }
 
