@@ -5,11 +5,11 @@ using UnityEngine;
 public class WindowManager : FrameworkManager<WindowManager>
 {
     /// <summary>
-    /// m_WinDic holds the windows registered by CustomFramework; m_AllDic holds those currently
+    /// m_WinDic holds the windows registered by CustomFramework; m_OpenDic holds those currently
     /// open.
     /// </summary>
     private Dictionary<System.Type, WindowInfo> m_WinDic = new Dictionary<System.Type, WindowInfo>();
-    private Dictionary<System.Type, BaseMonoBehaviour> m_AllDic = new Dictionary<System.Type, BaseMonoBehaviour>();
+    private Dictionary<System.Type, BaseMonoBehaviour> m_OpenDic = new Dictionary<System.Type, BaseMonoBehaviour>();
 
     public override void Init(params object[] args)
     {
@@ -28,7 +28,7 @@ public class WindowManager : FrameworkManager<WindowManager>
     {
         if (m_WinDic.ContainsKey(typeof(T)))
         {
-            return m_AllDic.ContainsKey(typeof(T));
+            return m_OpenDic.ContainsKey(typeof(T));
         }
         Debug.LogWarning("Window " + typeof(T) + " not found!");
         return false;
@@ -40,7 +40,7 @@ public class WindowManager : FrameworkManager<WindowManager>
         {
             // A second Open only reactivates the window; OpenHandler does not run again and args
             // are dropped.
-            if (!m_AllDic.ContainsKey(typeof(T)))
+            if (!m_OpenDic.ContainsKey(typeof(T)))
             {
                 WindowInfo info = m_WinDic[typeof(T)];
                 GameObject obj = FrameworkManager<ResourceManager>.Instance.Instantiate(info.resPath);
@@ -60,7 +60,7 @@ public class WindowManager : FrameworkManager<WindowManager>
                 T window = BaseWindow<T>.Instance;
                 window.container = obj;
                 window.OpenHandler(args);
-                m_AllDic.Add(typeof(T), window);
+                m_OpenDic.Add(typeof(T), window);
             }
             else
             {
@@ -77,12 +77,12 @@ public class WindowManager : FrameworkManager<WindowManager>
     {
         if (m_WinDic.ContainsKey(typeof(T)))
         {
-            if (m_AllDic.ContainsKey(typeof(T)))
+            if (m_OpenDic.ContainsKey(typeof(T)))
             {
                 T window = BaseWindow<T>.Instance;
                 window.CloseHandler();
                 Object.DestroyImmediate(window);
-                m_AllDic.Remove(typeof(T));
+                m_OpenDic.Remove(typeof(T));
             }
         }
         else
