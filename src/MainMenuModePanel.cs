@@ -125,15 +125,15 @@ public class MainMenuModePanel : BasePanel
         UIListener.Get(go).onClick = (o) => {
             if (open)
             {
-                int val = int.Parse(type);
-                CommonData.mapType = val;
+                int mapType = int.Parse(type);
+                CommonData.mapType = mapType;
                 // Enum.Parse throws if the config text is not a ModeType name.
                 CommonData.modeType = (CommonData.ModeType)Enum.Parse(typeof(CommonData.ModeType), mode);
                 // Offline modes go straight to level choice for the map type; others go to team
                 // setup.
                 if (CommonData.modeType == CommonData.ModeType.Offline)
                 {
-                    EventManager.TriggerEvent("MainMenu.Mode", val);
+                    EventManager.TriggerEvent("MainMenu.Mode", mapType);
                 }
                 else
                 {
