@@ -280,21 +280,20 @@ public class GameUnit : MonoBehaviour
 			this.threatId = item.threatId;
 			// The threat list text is "key,value" pairs separated by ';', for example "5,10;7,3".
 			// Empty entries are skipped. A pair without a comma or with non-numeric text throws.
-			string[] array = item.threatList.Split(new char[]
+			string[] pairs = item.threatList.Split(new char[]
 			{
 				';'
 			});
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < pairs.Length; i++)
 			{
-				string text = array2[i];
-				if (!string.IsNullOrEmpty(text))
+				string pair = pairs[i];
+				if (!string.IsNullOrEmpty(pair))
 				{
-					string[] array3 = text.Split(new char[]
+					string[] parts = pair.Split(new char[]
 					{
 						','
 					});
-					this.threatList[int.Parse(array3[0])] = int.Parse(array3[1]);
+					this.threatList[int.Parse(parts[0])] = int.Parse(parts[1]);
 				}
 			}
 		}
@@ -322,7 +321,7 @@ public class GameUnit : MonoBehaviour
 				// Without a net component, each unit gets its own random boost of 0 to 20 percent
 				// on range and speeds, so a group does not move in lockstep. Networked units keep
 				// the exact data values, so both sides agree.
-				this.attackDistance = Mathf.RoundToInt((float)data.attackDistance * UnityEngine.Random.Range(1f, 1.2f));
+				this.attackDistance = Mathf.RoundToInt(data.attackDistance * UnityEngine.Random.Range(1f, 1.2f));
 				this.moveSpeed = data.moveSpeed * UnityEngine.Random.Range(1f, 1.2f);
 				this.rotateSpeed = data.rotateSpeed * UnityEngine.Random.Range(1f, 1.2f);
 			}
@@ -333,8 +332,7 @@ public class GameUnit : MonoBehaviour
 			this.moveType = data.moveType;
 			this.unitType = data.unitType;
 			this.campType = data.campType;
-			string name = data.model;
-			this.model = base.gameObject.FindChild(name);
+			this.model = base.gameObject.FindChild(data.model);
 			string animations = data.animations;
 			if (!string.IsNullOrEmpty(animations))
 			{
@@ -361,22 +359,21 @@ public class GameUnit : MonoBehaviour
 				this.m_TriggerColliderList.Add(boxCollider);
 			}
 		}
-		Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>();
-		for (int k = 0; k < componentsInChildren.Length; k++)
+		Transform[] children = base.gameObject.GetComponentsInChildren<Transform>();
+		for (int k = 0; k < children.Length; k++)
 		{
-			Transform transform = componentsInChildren[k];
+			Transform child = children[k];
 			// Only the first object named BulletPoint in hierarchy order is used.
-			if (transform.gameObject.name == GameUnit.PointType.BulletPoint.ToString())
+			if (child.gameObject.name == GameUnit.PointType.BulletPoint.ToString())
 			{
-				this.m_BulletPoint = transform.gameObject;
+				this.m_BulletPoint = child.gameObject;
 				break;
 			}
 		}
-		CustomTag[] componentsInChildren2 = base.gameObject.GetComponentsInChildren<CustomTag>();
-		for (int l = 0; l < componentsInChildren2.Length; l++)
+		CustomTag[] tags = base.gameObject.GetComponentsInChildren<CustomTag>();
+		for (int l = 0; l < tags.Length; l++)
 		{
-			CustomTag item2 = componentsInChildren2[l];
-			this.m_TagList.Add(item2);
+			this.m_TagList.Add(tags[l]);
 		}
 		if (this.model != null)
 		{
@@ -402,14 +399,13 @@ public class GameUnit : MonoBehaviour
 			// GetDamage. Messages with any other first field are ignored.
 			this.m_ComNetUnit.onReceive = delegate(string content)
 			{
-				string[] array4 = content.Split(new char[]
+				string[] fields = content.Split(new char[]
 				{
 					','
 				});
-				string a = array4[0];
-				if (a == "GetDamage")
+				if (fields[0] == "GetDamage")
 				{
-					this.GetDamageHandler(int.Parse(array4[1]), array4[2]);
+					this.GetDamageHandler(int.Parse(fields[1]), fields[2]);
 				}
 			};
 		}
@@ -480,8 +476,8 @@ public class GameUnit : MonoBehaviour
 		{
 			// A tag is matched on its object name joined directly with its tag, with no separator.
 			// For example, name "Gun" and tag "1" match "Gun1".
-			string arg = string.Format("{0}{1}", current.name, current.tag);
-			if (arg == name)
+			string fullName = string.Format("{0}{1}", current.name, current.tag);
+			if (fullName == name)
 			{
 				return current.gameObject;
 			}
@@ -572,36 +568,36 @@ public class GameUnit : MonoBehaviour
 	/// </summary>
 	private void FormatAnimations(string anims)
 	{
-		string[] array = anims.Split(new char[]
+		string[] entries = anims.Split(new char[]
 		{
 			';'
 		});
-		string[] array2 = null;
-		for (int i = 0; i < array.Length; i++)
+		string[] fields = null;
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string text = array[i];
-			if (!string.IsNullOrEmpty(text))
+			string entry = entries[i];
+			if (!string.IsNullOrEmpty(entry))
 			{
-				array2 = text.Split(new char[]
+				fields = entry.Split(new char[]
 				{
 					','
 				});
 				AnimationItem animationItem = new AnimationItem();
-				if (array2.Length >= 1 && !string.IsNullOrEmpty(array2[0]))
+				if (fields.Length >= 1 && !string.IsNullOrEmpty(fields[0]))
 				{
-					animationItem.type = (AnimationType)int.Parse(array2[0]);
+					animationItem.type = (AnimationType)int.Parse(fields[0]);
 				}
-				if (array2.Length >= 2 && !string.IsNullOrEmpty(array2[1]))
+				if (fields.Length >= 2 && !string.IsNullOrEmpty(fields[1]))
 				{
-					animationItem.animation = array2[1];
+					animationItem.animation = fields[1];
 				}
-				if (array2.Length >= 3 && !string.IsNullOrEmpty(array2[2]))
+				if (fields.Length >= 3 && !string.IsNullOrEmpty(fields[2]))
 				{
-					animationItem.speed = float.Parse(array2[2]);
+					animationItem.speed = float.Parse(fields[2]);
 				}
-				if (array2.Length >= 4 && !string.IsNullOrEmpty(array2[3]))
+				if (fields.Length >= 4 && !string.IsNullOrEmpty(fields[3]))
 				{
-					animationItem.trigger = float.Parse(array2[3]);
+					animationItem.trigger = float.Parse(fields[3]);
 				}
 				this.m_AnimationItemList.Add(animationItem);
 			}
@@ -616,8 +612,8 @@ public class GameUnit : MonoBehaviour
 		}
 		// A null or unknown attacker uid skips the camp rules, so such damage always goes through
 		// unless the unit is invulnerable.
-		GameUnit unitByUid = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
-		if (unitByUid != null)
+		GameUnit attacker = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
+		if (attacker != null)
 		{
 			// In PVE the camp rules are skipped. In Team mode, hits from the same camp are
 			// dropped. In All mode, every hit from a known unit is dropped.
@@ -625,7 +621,7 @@ public class GameUnit : MonoBehaviour
 			{
 				if (MapManager.MapCampType == MapCampType.Team)
 				{
-					if (unitByUid.campType == this.campType)
+					if (attacker.campType == this.campType)
 					{
 						return;
 					}
@@ -675,14 +671,14 @@ public class GameUnit : MonoBehaviour
 	{
 		if (this.targetTransform != null)
 		{
-			float num = Vector3.Distance(base.transform.position, this.targetTransform.position);
-			Vector3 normalized = base.transform.forward.normalized;
-			Vector3 normalized2 = (this.targetTransform.position - base.transform.position).normalized;
+			float distance = Vector3.Distance(base.transform.position, this.targetTransform.position);
+			Vector3 forward = base.transform.forward.normalized;
+			Vector3 toTarget = (this.targetTransform.position - base.transform.position).normalized;
 			// The angle is measured only in the horizontal plane, so height difference does not
 			// affect the cone check. The cone is symmetric, so attackAngle is half the full width.
-			normalized.y = (normalized2.y = 0f);
-			float num2 = Vector3.Angle(normalized, normalized2);
-			if (num <= (float)this.attackDistance && num2 <= (float)this.attackAngle)
+			forward.y = (toTarget.y = 0f);
+			float angle = Vector3.Angle(forward, toTarget);
+			if (distance <= this.attackDistance && angle <= this.attackAngle)
 			{
 				return true;
 			}
@@ -698,9 +694,9 @@ public class GameUnit : MonoBehaviour
 
 	public void ChangeHp(string content)
 	{
-		float num = (float)this.hp;
-		this.ChangeAttributeValue(content, 0f, (float)this.m_UnitData.hp, ref num);
-		this.hp = (int)num;
+		float value = this.hp;
+		this.ChangeAttributeValue(content, 0f, this.m_UnitData.hp, ref value);
+		this.hp = (int)value;
 		// A zero-value hit with no attacker goes through the normal damage path. It passes the HP
 		// change to the AI and, on a sending net unit, to the network.
 		this.GetDamage(0, null);
@@ -708,42 +704,42 @@ public class GameUnit : MonoBehaviour
 
 	public void ChangeOtherHp(string content)
 	{
-		string[] array = content.Split(new char[]
+		string[] fields = content.Split(new char[]
 		{
 			','
 		});
 		// Content is "unitId,operation", for example "12,-20".
-		int id = int.Parse(array[0]);
-		string text = array[1];
-		GameUnit unitById = SingletonMonoBehaviour<MapManager>.Instance.GetUnitById(id);
-		if (unitById != null)
+		int id = int.Parse(fields[0]);
+		string operation = fields[1];
+		GameUnit unit = SingletonMonoBehaviour<MapManager>.Instance.GetUnitById(id);
+		if (unit != null)
 		{
-			float num = (float)unitById.hp;
-			this.ChangeAttributeValue(text, 0f, (float)unitById.UnitData.hp, ref num);
-			unitById.hp = (int)num;
-			unitById.GetDamage(0, null);
+			float value = unit.hp;
+			this.ChangeAttributeValue(operation, 0f, unit.UnitData.hp, ref value);
+			unit.hp = (int)value;
+			unit.GetDamage(0, null);
 		}
 	}
 
 	public void ChangeTypeHp(string content)
 	{
-		string[] array = content.Split(new char[]
+		string[] fields = content.Split(new char[]
 		{
 			','
 		});
 		// Content is "UnitTypeName,operation". The name must match a UnitType member exactly, or
 		// Enum.Parse throws.
-		UnitType unitType = (UnitType)Enum.Parse(typeof(UnitType), array[0]);
-		string text = array[1];
+		UnitType unitType = (UnitType)Enum.Parse(typeof(UnitType), fields[0]);
+		string operation = fields[1];
 		foreach (KeyValuePair<string, GameUnit> current in SingletonMonoBehaviour<MapManager>.Instance.UnitList)
 		{
-			GameUnit value = current.Value;
-			if (value != null && value.unitType == unitType)
+			GameUnit unit = current.Value;
+			if (unit != null && unit.unitType == unitType)
 			{
-				float num = (float)value.hp;
-				this.ChangeAttributeValue(text, 0f, (float)value.UnitData.hp, ref num);
-				value.hp = (int)num;
-				value.GetDamage(0, null);
+				float value = unit.hp;
+				this.ChangeAttributeValue(operation, 0f, unit.UnitData.hp, ref value);
+				unit.hp = (int)value;
+				unit.GetDamage(0, null);
 			}
 		}
 	}
@@ -784,27 +780,27 @@ public class GameUnit : MonoBehaviour
 		{
 			return;
 		}
-		string text = content.Substring(0, 1);
-		float num = float.Parse(content.Substring(1, content.Length - 1));
-		if (text == "+")
+		string op = content.Substring(0, 1);
+		float operand = float.Parse(content.Substring(1, content.Length - 1));
+		if (op == "+")
 		{
-			attribute += num;
+			attribute += operand;
 		}
-		else if (text == "-")
+		else if (op == "-")
 		{
-			attribute -= num;
+			attribute -= operand;
 		}
-		else if (text == "*")
+		else if (op == "*")
 		{
-			attribute *= num;
+			attribute *= operand;
 		}
-		else if (text == "/")
+		else if (op == "/")
 		{
-			attribute /= num;
+			attribute /= operand;
 		}
-		else if (text == "=")
+		else if (op == "=")
 		{
-			attribute = num;
+			attribute = operand;
 		}
 		attribute = Mathf.Clamp(attribute, min, max);
 	}
