@@ -392,9 +392,9 @@ public class GameUnit : MonoBehaviour
 		if (net != null)
 		{
 			this.m_ComNetUnit = net;
-			// A non-zero net type makes this unit a receiver: it only applies damage that arrives
+			// Off the server this unit is a receiver: it only applies damage that arrives
 			// as a message. Otherwise it sends each hit and also applies it locally.
-			this.m_ComNetUnit.Init(uid, (CommonData.netType != 0) ? ComNetUnit.Type.Receive : ComNetUnit.Type.Send);
+			this.m_ComNetUnit.Init(uid, (CommonData.netType != CommonData.NetType.Server) ? ComNetUnit.Type.Receive : ComNetUnit.Type.Send);
 			// The message format is "GetDamage,value,fromUid", matching the string built in
 			// GetDamage. Messages with any other first field are ignored.
 			this.m_ComNetUnit.onReceive = delegate(string content)
