@@ -177,11 +177,11 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
             if (objs == null)
             {
                 startPosition = gameUnit.GetBulletPosition();
-                GameUnit go = SingletonMonoBehaviour<MapManager>.Instance.GetUnitById(gameUnit.threatId);
-                if(go != null)
+                GameUnit target = SingletonMonoBehaviour<MapManager>.Instance.GetUnitById(gameUnit.threatId);
+                if(target != null)
                 {
-                    toUid = go.uid;
-                    endPosition = go.transform.position + Vector3.up * go.height;
+                    toUid = target.uid;
+                    endPosition = target.transform.position + Vector3.up * target.height;
                 }
             }
             if (objs != null)
@@ -303,13 +303,12 @@ public class BulletManager : SingletonMonoBehaviour<BulletManager>
         }
     }
 
-    private void AddHandler(BulletItem time)
+    private void AddHandler(BulletItem bullet)
     {
         // Ids start at 1 and only grow, so a removed id is never handed out again.
-        int id = ++m_Count;
-        time.id = id;
-        time.Init();
-        m_AddList.Add(time);
+        bullet.id = ++m_Count;
+        bullet.Init();
+        m_AddList.Add(bullet);
     }
 
     /// <summary>
