@@ -48,7 +48,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 	/// </summary>
 	public BasePlayerController PlayerController => (NetType == NetType.Offline) ? m_FPSPlayerController : (BasePlayerController) m_PVPPlayerController;
 	public GameUnit MainPlayerUnit => m_MainPlayerUnit;
-	public string MainPlayerUid => (m_MainPlayerUnit != null) ? m_MainPlayerUnit.uid : (string) null;
+	public string MainPlayerUid => (m_MainPlayerUnit != null) ? m_MainPlayerUnit.uid : null;
 	public MapXmlData MapXmlData => m_MapXmlData;
 	public static bool IsMove { get { return m_IsMove; } }
 	public static ModeType ModeType => m_ModeType;
@@ -342,13 +342,13 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 	{
 		// 根据间隔时间，在函数内制造出此时的单位数量，然后每个在一定Delay之后创作出来
 		TimeManager.Add(item.refresh.refreshDelay, item.refresh.refreshInterval, item.refresh.refreshCount, () => {
-			float num = 0f;
+			float delay = 0f;
 			for (int i = 0; i < item.refresh.createNumber; i++)
 			{
-				TimeManager.Add(num, () => {
+				TimeManager.Add(delay, () => {
 					CreateMonsterUnit(item.id);
 				});
-				num += 1f;
+				delay += 1f;
 			}
 		});
 	}
@@ -451,12 +451,12 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 
 		MapXmlItem item = null;
 		// 获取出生点
-		var monsterTag = string.Format("{0}{1}", player.TeamId, player.MemberId + 1);
+		var spawnTag = string.Format("{0}{1}", player.TeamId, player.MemberId + 1);
 		foreach (var map in m_MapItemList.Values)
 		{
 			var unitData = m_UnitDataList[map.templateId];
 			// The first pass matches a Point entry whose id reads as the tag.
-			if (unitData.unitType == UnitType.Point && map.id.ToString() == monsterTag)
+			if (unitData.unitType == UnitType.Point && map.id.ToString() == spawnTag)
 			{
 				item = map;
 				break;
@@ -466,7 +466,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		// overrides both the spawn point and the template.
 		foreach (var map in m_MapItemList.Values)
 		{
-			if (map.refresh.refreshType == UnitRefreshType.NotTrigger && map.refresh.customTag == monsterTag)
+			if (map.refresh.refreshType == UnitRefreshType.NotTrigger && map.refresh.customTag == spawnTag)
 			{
 				var unitData = m_UnitDataList[map.templateId];
 				if (unitData.unitType == UnitType.Player)
@@ -506,7 +506,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		
 		goPlayer.name = player.UserData.Name;
 
-		ComAIUnit comAIMonster = new ComAIPVPPlayer();
+		ComAIUnit comAIPlayer = new ComAIPVPPlayer();
 		ComNetUnit comNetUnit = new ComNetUnit();
 
 		var unit = goPlayer.GetComponent<GameUnit>();
@@ -518,7 +518,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		unit.id = item.id;
 		unit.uid = GetUid(item.id);
 		m_UnitList.Add(unit.uid, unit);
-		unit.Init(unit.uid, null, data, comAIMonster, comNetUnit, 1);
+		unit.Init(unit.uid, null, data, comAIPlayer, comNetUnit, 1);
 		var controller = goPlayer.AddComponent<PVPPlayerController>();
 		controller.Init(self, player);
 		
@@ -696,12 +696,12 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 
 	public void UnitSelfFaceTo(string uid, string id)
 	{
-		var monster1 = GetUnitByUid(uid);
+		var unit = GetUnitByUid(uid);
 		// The id must be numeric; int.Parse throws otherwise.
-		var monster2 = GetUnitById(int.Parse(id));
-		if (monster1 != null && monster2 != null)
+		var target = GetUnitById(int.Parse(id));
+		if (unit != null && target != null)
 		{
-			GameUtils.UniformLookAtFromY(monster1.gameObject, monster2.gameObject, -1, true);
+			GameUtils.UniformLookAtFromY(unit.gameObject, target.gameObject, -1, true);
 		}
 	}
 
@@ -730,10 +730,10 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		}
 	}
 	
-	public void UnitSelfRemoveFrom(string uid, string uid2)
+	public void UnitSelfRemoveFrom(string uid, string mountUid)
 	{
 		var unit = GetUnitByUid(uid);
-		var mount = GetUnitByUid(uid2);
+		var mount = GetUnitByUid(mountUid);
 
 		if (unit != null && mount != null)
 		{
@@ -743,26 +743,25 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		}
 	}
 
-	public void UnitOtherRemoveFromSelf(string uid1, string uid2)
+	public void UnitOtherRemoveFromSelf(string uid, string childUid)
 	{
-		var unit = GetUnitByUid(uid1);
-		var mountOther = GetUnitByUid(uid2);
+		var unit = GetUnitByUid(uid);
+		var child = GetUnitByUid(childUid);
 		
-		if (unit != null && mountOther != null)
+		if (unit != null && child != null)
 		{
-			mountOther.transform.SetParent(FrameworkManager<SceneManager>.Instance.monsterRoot.transform, true);
-			unit.UnitOtherRemoveTo(mountOther.uid);
-			mountOther.UnitSelfRemoveTo(unit.uid);
+			child.transform.SetParent(FrameworkManager<SceneManager>.Instance.monsterRoot.transform, true);
+			unit.UnitOtherRemoveTo(child.uid);
+			child.UnitSelfRemoveTo(unit.uid);
 		}
 	}
 
 	public void UnitSelfSetPosition(string uid, string pos)
 	{
-		var unit1 = GetUnitByUid(uid);
-		if (unit1 != null && unit1.groupParent != null)
+		var unit = GetUnitByUid(uid);
+		if (unit != null && unit.groupParent != null)
 		{
-			var v3 = GameUtils.GetVector3FromString(pos);
-			unit1.transform.localPosition = v3;
+			unit.transform.localPosition = GameUtils.GetVector3FromString(pos);
 		}
 	}
 
@@ -772,10 +771,10 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 		var unit = GetUnitByUid(uid);
 		if (unit != null && unit.groupParent != null)
 		{
-			var goParent = GetUnitByUid(unit.groupParent);
-			if (goParent != null)
+			var parent = GetUnitByUid(unit.groupParent);
+			if (parent != null)
 			{
-				var point = goParent.GetTag(string.Format("Group{0}", tag));
+				var point = parent.GetTag(string.Format("Group{0}", tag));
 				if (point != null)
 				{
 					unit.transform.SetParent(point.transform);
@@ -790,13 +789,13 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 	{
 		// The id is a comma-separated list of unit ids, such as "3,5". Each entry must parse as an
 		// integer.
-		var arr = id.Split(',');
-		foreach (var item in arr)
+		var ids = id.Split(',');
+		foreach (var item in ids)
 		{
-			var go = GetUnitById(int.Parse(item));
-			if (go != null && go.ComAIUnit != null)
+			var unit = GetUnitById(int.Parse(item));
+			if (unit != null && unit.ComAIUnit != null)
 			{
-				go.ComAIUnit.PlayNode();
+				unit.ComAIUnit.PlayNode();
 			}
 		}
 	}
@@ -913,13 +912,13 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 								// The value has the form "id,count". "7,3" is met once id 7 has
 								// died three or more times.
 								var args = condition.value.Split(',');
-								var mKillIdAndCountId = int.Parse(args[0]);
-								var mKillIdAndCountStar = int.Parse(args[1]);
+								var killId = int.Parse(args[0]);
+								var killCount = int.Parse(args[1]);
 								foreach (var item in m_KillIdAndCountList)
 								{
-									if (item.Key == mKillIdAndCountId)
+									if (item.Key == killId)
 									{
-										if (item.Value >= mKillIdAndCountStar)
+										if (item.Value >= killCount)
 										{
 											conditionNum++;
 										}
@@ -940,7 +939,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 			{
 				if (m_NetType == NetType.Online)
 				{
-					bool others = false;
+					bool isWatchingOther = false;
 					// 是否在观察其他人
 					if (!string.IsNullOrEmpty(SingletonMonoBehaviour<PVPManager>.Instance.followPlayerUid))
 					{
@@ -949,20 +948,20 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 						GameUnit unit = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(SingletonMonoBehaviour<PVPManager>.Instance.followPlayerUid);
 						if (unit != null && unit.IsLive())
 						{
-							others = true;
+							isWatchingOther = true;
 						}
 					}
 					
 					// When the local player is dead and not watching someone alive, the screen
 					// goes black and the camera moves to a living teammate.
-					if (!SingletonMonoBehaviour<PVPManager>.Instance.mainPlayer.GameUnit.IsLive() && !others)
+					if (!SingletonMonoBehaviour<PVPManager>.Instance.mainPlayer.GameUnit.IsLive() && !isWatchingOther)
 					{
 						BaseWindow<FPSWindow>.Instance.controlPanel.RefreshGun(0);
 						// 覆盖黑色板
 						BaseWindow<FPSWindow>.Instance.controlPanel.damageImg.color = Color.black;
 
 						var teamPlayers = SingletonMonoBehaviour<PVPManager>.Instance.GetTeamById(SingletonMonoBehaviour<PVPManager>.Instance.mainPlayerTid);
-						bool right = false;
+						bool isFollowing = false;
 						foreach (var player in teamPlayers)
 						{
 							// start follow
@@ -970,13 +969,13 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 							{
 								// The first living teammate other than the local player takes the
 								// camera.
-								right = true;
+								isFollowing = true;
 								player.SetCamera(false);
 								break;
 							}
 						}
 						// With no living teammate, the camera returns to the local player.
-						if (!right)
+						if (!isFollowing)
 						{
 							SingletonMonoBehaviour<PVPManager>.Instance.mainPlayer.SetCamera(false);
 						}
@@ -993,8 +992,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>
 
 	private int GetStarCondition()
 	{
-		int condition = 0;
-		return condition;
+		return 0;
 	}
 	
 	public void EndHandler()
