@@ -111,9 +111,9 @@ public class ComAIFPSPlayer : ComAIUnit
         }
     }
 
-    public void RefreshKillCount(int num = 1)
+    public void RefreshKillCount(int count = 1)
     {
-        m_KillCount += num;
+        m_KillCount += count;
     }
 
     public int GetKillCount()

@@ -21,10 +21,10 @@ public class ComAIMonster : ComAIUnit
         public string symbol;
         public int intValue;
         /// <summary>
-        /// Once buffs fire at most m_PlayNummber times (1). Others use -1 and are checked only
+        /// Once buffs fire at most m_PlayNumber times (1). Others use -1 and are checked only
         /// through the BuffType overload.
         /// </summary>
-        private int m_PlayNummber;
+        private int m_PlayNumber;
         private int m_PlayCount;
         /// <summary>
         /// The value is comma separated. For Once: "Once,IfType,symbol,number,target..."; for other
@@ -42,7 +42,7 @@ public class ComAIMonster : ComAIUnit
             int startIndex = 0;
             if (buffType == GameEditor.BuffType.Once)
             {
-                m_PlayNummber = 1;
+                m_PlayNumber = 1;
                 ifType = (GameEditor.IfType)System.Enum.Parse(typeof(GameEditor.IfType), strs[1]);
                 symbol = strs[2];
                 startIndex = 3;
@@ -55,7 +55,7 @@ public class ComAIMonster : ComAIUnit
             }
             else
             {
-                m_PlayNummber = -1;
+                m_PlayNumber = -1;
                 startIndex = 0;
             }
             switch (nodeType)
@@ -120,20 +120,20 @@ public class ComAIMonster : ComAIUnit
         /// </summary>
         public bool CheckBuff(GameEditor.IfType ifType)
         {
-            if (buffType == GameEditor.BuffType.Once && this.ifType == ifType && m_PlayCount < m_PlayNummber)
+            if (buffType == GameEditor.BuffType.Once && this.ifType == ifType && m_PlayCount < m_PlayNumber)
             {
-                bool flag = false;
+                bool isMet = false;
                 switch (ifType)
                 {
                     case GameEditor.IfType.Hp:
-                        flag = GameUtils.CompareInt(gameUnit.hp, intValue, symbol);
+                        isMet = GameUtils.CompareInt(gameUnit.hp, intValue, symbol);
                         break;
                 }
-                if (flag)
+                if (isMet)
                 {
                     m_PlayCount++;
                 }
-                return flag;
+                return isMet;
             }
             return false;
         }
@@ -148,7 +148,7 @@ public class ComAIMonster : ComAIUnit
             ifType = GameEditor.IfType.Hp;
             symbol = string.Empty;
             intValue = 0;
-            m_PlayNummber = 0;
+            m_PlayNumber = 0;
             m_PlayCount = 0;
             targetSequence = -1;
             targetNode = -1;
@@ -194,10 +194,10 @@ public class ComAIMonster : ComAIUnit
         if (GameUnit.UnitData.attackType != GameEditor.UnitAttackType.Not)
         {
             GameUnit.threatUid = fromUid;
-            GameUnit go = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
-            if (go != null)
+            GameUnit attacker = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
+            if (attacker != null)
             {
-                GameUnit.threatId = go.id;
+                GameUnit.threatId = attacker.id;
             }
         }
         // Loop and Once sequences stop on any damage; ForceLoop keeps running.
@@ -237,8 +237,8 @@ public class ComAIMonster : ComAIUnit
             }
             if (MapManager.NetType == GameEditor.NetType.Online)
             {
-                GameUnit go = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
-                if (go != null && go.unitType == GameEditor.UnitType.Player)
+                GameUnit killer = SingletonMonoBehaviour<MapManager>.Instance.GetUnitByUid(fromUid);
+                if (killer != null && killer.unitType == GameEditor.UnitType.Player)
                 {
                     PVPPlayerController playerController = SingletonMonoBehaviour<PVPManager>.Instance.GetPlayerByUid(fromUid);
                     if (playerController != null)
