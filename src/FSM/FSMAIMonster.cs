@@ -520,11 +520,11 @@ namespace FSM
                     case GameEditor.UnitNodeType.WaitRangeTrigger:
                         // The value is a radius. The node advances as soon as any live Player
                         // unit is within that distance in full 3D.
-                        float range1 = float.Parse(value);
+                        float radius = float.Parse(value);
                         foreach (var item in MapManager.Instance.UnitList)
                         {
                             if (item.Value != null && item.Value.IsLive() && item.Value.unitType == GameEditor.UnitType.Player &&
-                            UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= range1)
+                            UnityEngine.Vector3.Distance(ai.GameUnit.transform.position, item.Value.transform.position) <= radius)
                             {
                                 ai.PlayNode();
                                 break;

@@ -48,13 +48,13 @@ namespace FSM
                     }
                     else if (ai.GameUnit.moveType == UnitMoveType.Surface)
                     {
-                        Vector2 v20 = new Vector2(ai.GameUnit.gameObject.transform.position.x, ai.GameUnit.gameObject.transform.position.z);
-                        Vector2 v21 = new Vector2(pos.x, pos.z);
-                        if (Vector2.Distance(v20, v21) <= speed)
+                        Vector2 current = new Vector2(ai.GameUnit.gameObject.transform.position.x, ai.GameUnit.gameObject.transform.position.z);
+                        Vector2 target = new Vector2(pos.x, pos.z);
+                        if (Vector2.Distance(current, target) <= speed)
                         {
-                            speed = Vector2.Distance(v20, v21);
+                            speed = Vector2.Distance(current, target);
                         }
-                        if (Vector2.Distance(v20, v21) <= threshold)
+                        if (Vector2.Distance(current, target) <= threshold)
                         {
                             isArrive = true;
                         }
