@@ -63,9 +63,9 @@ public class BasePlayerController : MonoBehaviour
         }
     }
 
-    public void MoveForward(bool flag)
+    public void MoveForward(bool isForward)
     {
-        m_IsForward = flag;
+        m_IsForward = isForward;
     }
 
     public void Move(float x, float y)
@@ -73,19 +73,19 @@ public class BasePlayerController : MonoBehaviour
         m_Move = new Vector2(x, y);
     }
 
-    public void Squat(bool flag)
+    public void Squat(bool squat)
     {
-        isSquat = flag;
+        isSquat = squat;
         if (onPlayAnimation != null)
         {
-            onPlayAnimation(flag ? GameUnit.AnimationType.Squat : GameUnit.AnimationType.Idle);
+            onPlayAnimation(squat ? GameUnit.AnimationType.Squat : GameUnit.AnimationType.Idle);
         }
     }
 
-    public void SetGyro(bool flag)
+    public void SetGyro(bool isOn)
     {
-        m_IsGyro = flag;
-        Input.gyro.enabled = flag;
+        m_IsGyro = isOn;
+        Input.gyro.enabled = isOn;
     }
 
     public virtual void SpecialAttack()

@@ -24,7 +24,7 @@ public class FPSPlayerController : BasePlayerController
     private float m_BoomCD;       //炸弹投掷冷却
     private int m_BulletMax;        //子弹最大数量
     private int m_BulletCount;      //当前子弹的数量
-    private Vector3 m_UiPostion;  //ui触控点的位置
+    private Vector3 m_UiPosition;  //ui触控点的位置
     private int m_CdTimeId;       //弹夹填充冷却id
     private int m_ReloadTimeId;   //装弹音效id
     private int m_FxTimeId;       //射击特效id
@@ -123,11 +123,11 @@ public class FPSPlayerController : BasePlayerController
             // sounds plays one every 0.5 seconds while the shown count rises 1 to 4. A
             // reloadSoundNumber of 0 divides by zero here.
             float time = m_CurGun.clipTime / m_CurGun.reloadSoundNumber;
-            int num = 0;
+            int count = 0;
             m_ReloadTimeId = TimeManager.Add(time, m_CurGun.reloadSoundNumber, () =>
             {
-                num++;
-                BaseWindow<FPSWindow>.Instance.controlPanel.RefreshBulletCount(num, m_BulletMax);
+                count++;
+                BaseWindow<FPSWindow>.Instance.controlPanel.RefreshBulletCount(count, m_BulletMax);
                 FrameworkManager<SoundManager>.Instance.Play(m_CurGun.reloadSound, gameObject.transform.position, false);
             });
         }
@@ -161,7 +161,7 @@ public class FPSPlayerController : BasePlayerController
         m_BoomCD = 0.0f;
         m_BulletMax = 0;
         m_BulletCount = 0;
-        m_UiPostion = Vector3.zero;
+        m_UiPosition = Vector3.zero;
 
         // Pending reload and fx timers are cancelled so their callbacks never run against the
         // cleared fields above.
@@ -275,7 +275,7 @@ public class FPSPlayerController : BasePlayerController
         TimeManager.Remove(m_ReloadTimeId);
 
         // The UI sight position is stored so every later shot re-aims from it.
-        m_UiPostion = uiPos;
+        m_UiPosition = uiPos;
         SetSightPoint();
     }
 
@@ -283,9 +283,9 @@ public class FPSPlayerController : BasePlayerController
     {
         // A zero point stands for no hit, so a real hit exactly at the world origin is treated as
         // a miss too.
-        Vector3 _tmpPos = Vector3.zero;
-        Vector3 _tmpPos1 = FrameworkManager<SceneManager>.Instance.uiCamera.WorldToScreenPoint(m_UiPostion);
-        Ray _ray = FrameworkManager<SceneManager>.Instance.sceneCamera.ScreenPointToRay(_tmpPos1);
+        Vector3 _aimPos = Vector3.zero;
+        Vector3 _screenPos = FrameworkManager<SceneManager>.Instance.uiCamera.WorldToScreenPoint(m_UiPosition);
+        Ray _ray = FrameworkManager<SceneManager>.Instance.sceneCamera.ScreenPointToRay(_screenPos);
 
         // Only layer 0 is hit within 200 units, and only a collider named "default" counts as an
         // aim point.
@@ -296,18 +296,18 @@ public class FPSPlayerController : BasePlayerController
             {
                 if (_item.collider.name == "default")
                 {
-                    _tmpPos = _item.point;
+                    _aimPos = _item.point;
                     break;
                 }
             }
         }
-        if (_tmpPos == Vector3.zero)
+        if (_aimPos == Vector3.zero)
         {
             // With no usable hit, aims at a point 1000 units along the screen ray.
-            _tmpPos1.z = 1000;
-            _tmpPos = FrameworkManager<SceneManager>.Instance.sceneCamera.ScreenToWorldPoint(_tmpPos1);
+            _screenPos.z = 1000;
+            _aimPos = FrameworkManager<SceneManager>.Instance.sceneCamera.ScreenToWorldPoint(_screenPos);
         }
-        m_BulletPoint.transform.LookAt(_tmpPos);
+        m_BulletPoint.transform.LookAt(_aimPos);
     }
 
     //设置玩家相机节点

@@ -59,7 +59,7 @@ public class PVPPlayerController : BasePlayerController
 
     private int m_BulletCount = 0;
 
-    private Vector3 m_UiPostion = Vector3.zero;
+    private Vector3 m_UiPosition = Vector3.zero;
 
     private int m_CdTimeId = 0;
 
@@ -104,7 +104,7 @@ public class PVPPlayerController : BasePlayerController
 
     #endregion
 
-    #region Public Mothod
+    #region Public Method
 
     public int BulletCount
     {
@@ -308,7 +308,7 @@ public class PVPPlayerController : BasePlayerController
         m_BulletMax = 0;
         m_BulletCount = 0;
 
-        m_UiPostion = Vector3.zero;
+        m_UiPosition = Vector3.zero;
         // An id of 0 means no timer was started, so Remove is skipped.
         if (m_CdTimeId != 0)
         {
@@ -395,7 +395,7 @@ public class PVPPlayerController : BasePlayerController
 
     #endregion
 
-    #region Private Mothod
+    #region Private Method
     public void StopSyncHandler()
     {
         m_IsSync = false;
@@ -464,9 +464,9 @@ public class PVPPlayerController : BasePlayerController
         }
     }
 
-    public void SquatHandler(bool flag)
+    public void SquatHandler(bool squat)
     {
-        PlayerSyncRequest(string.Format("{0}&{1}", "squat", flag));
+        PlayerSyncRequest(string.Format("{0}&{1}", "squat", squat));
     }
 
     private void AttackHandler()
@@ -533,7 +533,7 @@ public class PVPPlayerController : BasePlayerController
         TimeManager.Remove(m_ReloadTimeId);
         // This UI position is the crosshair spot; SetSightPoint projects it into the scene on
         // every shot.
-        m_UiPostion = uiPos;
+        m_UiPosition = uiPos;
         SetSightPoint();
         PlayerStateRequest();
     }
@@ -541,7 +541,7 @@ public class PVPPlayerController : BasePlayerController
     private void SetSightPoint()
     {
         Vector3 point = Vector3.zero;
-        Vector3 target = FrameworkManager<SceneManager>.Instance.uiCamera.WorldToScreenPoint(m_UiPostion);
+        Vector3 target = FrameworkManager<SceneManager>.Instance.uiCamera.WorldToScreenPoint(m_UiPosition);
         Ray ray = FrameworkManager<SceneManager>.Instance.sceneCamera.ScreenPointToRay(target);
         // Layer mask 1 is the Default layer only, checked to 300 units; of all hits only
         // MeshColliders count and the one nearest the ray origin wins.
