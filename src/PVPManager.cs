@@ -113,9 +113,9 @@ public class PVPManager : SingletonMonoBehaviour<PVPManager>
         else if (response.GameState == GameStateType.End)
         {
             BaseWindow<FPSWindow>.Instance.controlPanel.SetRoundCount(response.GameRoundTotal, response.GameRoundCurrent, response.Team1Count, response.Team2Count);
-            int self = mainPlayerTid == 1 ? response.Team1Count : response.Team2Count;
-            int other = mainPlayerTid == 1 ? response.Team2Count : response.Team1Count;
-            EventManager.TriggerEvent("Battle.GameOver", self > other);
+            int ownWins = mainPlayerTid == 1 ? response.Team1Count : response.Team2Count;
+            int otherWins = mainPlayerTid == 1 ? response.Team2Count : response.Team1Count;
+            EventManager.TriggerEvent("Battle.GameOver", ownWins > otherWins);
         }
     }
 
