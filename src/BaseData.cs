@@ -172,7 +172,7 @@ public class CommonData
     public static void SetPlayerName(string name)
     {
         // Called for its side effect of making sure m_PlayerInfo is loaded before it is changed.
-        PlayerXmlData playerXml = GetPlayerConfig();
+        GetPlayerConfig();
         m_PlayerInfo.name = name;
         SetPlayerConfig();
     }
@@ -190,8 +190,7 @@ public class CommonData
             // rather than being skipped. The first entry whose id matches wins.
             if (int.Parse(strs[0]) == id)
             {
-                int star = int.Parse(strs[1]);
-                return star;
+                return int.Parse(strs[1]);
             }
         }
         // Levels with no entry count as 0 stars.
@@ -208,18 +207,18 @@ public class CommonData
         List<string> list = GetPlayerConfig().levels.ToList();
         string str = string.Format("{0},{1}", id, star);
 
-        bool flag = false;
+        bool found = false;
         //更新已有数据
         for (int i = 0; i < list.Count; i++)
         {
             string[] strs = list[i].Split(',');
-            int a = int.Parse(strs[0]);
-            int b = int.Parse(strs[1]);
-            if (a == id)
+            int levelId = int.Parse(strs[0]);
+            int storedStar = int.Parse(strs[1]);
+            if (levelId == id)
             {
-                flag = true;
+                found = true;
                 // Replaying a level with fewer or equal stars keeps the better earlier result.
-                if (b < star)
+                if (storedStar < star)
                 {
                     list[i] = str;
                 }
@@ -227,7 +226,7 @@ public class CommonData
             }
         }
         //未过关
-        if (flag == false)
+        if (found == false)
         {
             list.Add(str);
         }
@@ -266,8 +265,7 @@ public class CommonData
     public static string FormatSceneName(string name)
     {
         // For example "Level1" becomes "Scenes/$Level1.unity".
-        string str = string.Format("Scenes/${0}.unity", name);
-        return str;
+        return string.Format("Scenes/${0}.unity", name);
     }
 
     static string m_MapName = string.Empty;
@@ -285,10 +283,10 @@ public class CommonData
         string path = string.Format("{0}{1}.xml", "$DB/Xml/", map);
         TextAsset text = FrameworkManager<ResourceManager>.Instance.LoadResource<TextAsset>(path);
         //反序列化
-        object data = GameUtils.DeSerializeString<MapXmlData>(text.ToString());
+        MapXmlData data = GameUtils.DeSerializeString<MapXmlData>(text.ToString());
         // The parsed map is also kept in curMapXml as the current map.
-        curMapXml = (MapXmlData)data;
-        return (MapXmlData)data;
+        curMapXml = data;
+        return data;
     }
 
     static Dictionary<string, TextAsset> m_TemplateList = new Dictionary<string, TextAsset>();
@@ -597,7 +595,6 @@ public class CommonData
     }
 
     NetMessage.Common.Types.UserData m_UserData;
-    static Func<DBMap, bool> dm;
 }
 
 /// <summary>
