@@ -265,9 +265,9 @@ public class BundleManager : FrameworkManager<BundleManager>
         // across, and the other stored settings are kept.
         if (currentData.info.appVersion != tempData.info.appVersion)
         {
-            int a = int.Parse(currentData.info.appVersion.Split('.')[3]);
-            int b = int.Parse(tempData.info.appVersion.Split('.')[3]);
-            if (b > a)
+            int storedNumber = int.Parse(currentData.info.appVersion.Split('.')[3]);
+            int bundledNumber = int.Parse(tempData.info.appVersion.Split('.')[3]);
+            if (bundledNumber > storedNumber)
             {
                 SetAppVersion(tempData.info.appVersion);
                 GetAppConfig();
@@ -876,7 +876,7 @@ public class BundleManager : FrameworkManager<BundleManager>
             return null;
         }
         AssetBundleInfo lab = null;
-        string assetBundleName = LoadAssetBundleInternal(path, depth, ref lab);
+        LoadAssetBundleInternal(path, depth, ref lab);
 
         if (lab != null && lab.assetBundle != null)
         {
@@ -884,8 +884,7 @@ public class BundleManager : FrameworkManager<BundleManager>
             if (depth == 0)
             {
                 string name = Utils.GetNameByPath(path);
-                UnityEngine.Object result = lab.assetBundle.LoadAsset(name, type);
-                return result;
+                return lab.assetBundle.LoadAsset(name, type);
             }
         }
         else
@@ -983,7 +982,7 @@ public class BundleManager : FrameworkManager<BundleManager>
             m_SceneIndex = i + 1;
             yield return LoadSceneAsyncHandler(pathes[i], true);
         }
-        m_SceneIndex = m_SceneTotal; ;
+        m_SceneIndex = m_SceneTotal;
         loading = false;
     }
     public void AddScene(string path)
@@ -1001,8 +1000,7 @@ public class BundleManager : FrameworkManager<BundleManager>
         // settings. A "$" path marks a scene packed in a bundle.
         if (LoadType() == LoadPathType.Editor || !path.Contains("$"))
         {
-            string scene = string.Empty;
-            scene = Utils.GetNameByPath(path);
+            string scene = Utils.GetNameByPath(path);
             if (add == false)
             {
                 m_SceneAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene);
@@ -1017,7 +1015,7 @@ public class BundleManager : FrameworkManager<BundleManager>
         AssetBundleInfo lab = null;
         // depth 1 skips loading dependencies, so scene bundles rely on their dependencies already
         // being loaded.
-        var assetBundleName = LoadAssetBundleInternal(path, 1, ref lab);
+        LoadAssetBundleInternal(path, 1, ref lab);
 
         if (lab != null && lab.assetBundle != null)
         {
