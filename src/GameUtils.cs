@@ -142,14 +142,14 @@ public static class GameUtils
         if (local)
         {
             Vector3 vector = go.transform.localEulerAngles;
-            Vector3 d = targetPostion - go.transform.position;
+            Vector3 direction = targetPostion - go.transform.position;
             // A target at the object's exact position gives no direction. The call then does
             // nothing.
-            if (d != Vector3.zero)
+            if (direction != Vector3.zero)
             {
                 // Only the yaw of the look direction is used. Pitch and roll keep their current
                 // values.
-                vector.y = Quaternion.LookRotation(d).eulerAngles.y;
+                vector.y = Quaternion.LookRotation(direction).eulerAngles.y;
                 Quaternion targetRotation = Quaternion.Euler(vector);
                 // This scales by fixedDeltaTime, not deltaTime, so each call turns speed *
                 // fixedDeltaTime degrees.
@@ -172,10 +172,10 @@ public static class GameUtils
         else
         {
             Vector3 vector = go.transform.eulerAngles;
-            Vector3 d = targetPostion - go.transform.position;
-            if (d != Vector3.zero)
+            Vector3 direction = targetPostion - go.transform.position;
+            if (direction != Vector3.zero)
             {
-                vector.y = Quaternion.LookRotation(d).eulerAngles.y;
+                vector.y = Quaternion.LookRotation(direction).eulerAngles.y;
                 Quaternion targetRotation = Quaternion.Euler(vector);
                 float rate = speed / Quaternion.Angle(go.transform.rotation, targetRotation) * Time.fixedDeltaTime;
                 if (!float.IsNaN(rate))
@@ -220,11 +220,10 @@ public static class GameUtils
     /// <param name="speed"></param>
     public static void UniformMoveToPosition(GameObject go, Vector3 vec, float speed)
     {
-        Vector3 pos = vec;
-        float rate = speed / Vector3.Distance(go.transform.localPosition, pos) * Time.fixedDeltaTime;
+        float rate = speed / Vector3.Distance(go.transform.localPosition, vec) * Time.fixedDeltaTime;
         if (!float.IsNaN(rate))
         {
-            go.transform.localPosition = Vector3.Lerp(go.transform.localPosition, pos, rate);
+            go.transform.localPosition = Vector3.Lerp(go.transform.localPosition, vec, rate);
         }
     }
 
@@ -279,9 +278,9 @@ public static class GameUtils
         // Both points are flattened so the direction is horizontal. A target straight above or
         // below gives a zero direction and no offset.
         target.y = 0;
-        Vector3 origin2 = origin + ((target - from).normalized * distance) + (Vector3.up * (isLocalLocation ? 2 : 100));
+        Vector3 rayOrigin = origin + ((target - from).normalized * distance) + (Vector3.up * (isLocalLocation ? 2 : 100));
         Vector3 point = Vector3.zero;
-        GetSurfacePosition(origin2, ref point);
+        GetSurfacePosition(rayOrigin, ref point);
         return point;
     }
 
@@ -323,21 +322,20 @@ public static class GameUtils
         // Vector3.zero. float.Parse follows the current culture and throws on non-numbers.
         if (!string.IsNullOrEmpty(str))
         {
-            string[] a = str.Split(',');
-            if (a.Length != 3)
+            string[] values = str.Split(',');
+            if (values.Length != 3)
             {
                 Debug.LogError("Vector3 format length error.");
             }
             else
             {
-                if (string.IsNullOrEmpty(a[0]) || string.IsNullOrEmpty(a[1]) || string.IsNullOrEmpty(a[2]))
+                if (string.IsNullOrEmpty(values[0]) || string.IsNullOrEmpty(values[1]) || string.IsNullOrEmpty(values[2]))
                 {
                     Debug.LogError("Vector3 format value is null.");
                 }
                 else
                 {
-                    Vector3 vec = new Vector3(float.Parse(a[0]), float.Parse(a[1]), float.Parse(a[2]));
-                    return vec;
+                    return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
                 }
             }
         }
@@ -353,8 +351,7 @@ public static class GameUtils
     {
         // Takes three fields starting at startIndex. Example: "a,1,2,3,b" with startIndex 1 gives
         // "1,2,3".
-        string str2 = GetCommaString(str, ',', startIndex, 3);
-        return GetVector3FromString(str2);
+        return GetVector3FromString(GetCommaString(str, ',', startIndex, 3));
     }
 
     /// <summary>
@@ -369,21 +366,21 @@ public static class GameUtils
 
         if (!string.IsNullOrEmpty(str))
         {
-            string[] a = str.Split(',');
-            if (a.Length != 4)
+            string[] values = str.Split(',');
+            if (values.Length != 4)
             {
                 Debug.LogError("Vector3 format length error.");
             }
             else
             {
-                if (string.IsNullOrEmpty(a[0]) || string.IsNullOrEmpty(a[1]) || string.IsNullOrEmpty(a[2]) || string.IsNullOrEmpty(a[3]))
+                if (string.IsNullOrEmpty(values[0]) || string.IsNullOrEmpty(values[1]) || string.IsNullOrEmpty(values[2]) || string.IsNullOrEmpty(values[3]))
                 {
                     Debug.LogError("Vector3 format value is null.");
                 }
                 else
                 {
                     // Components are read in x,y,z,w order and are not normalized.
-                    qua = new Quaternion(float.Parse(a[0]), float.Parse(a[1]), float.Parse(a[2]), float.Parse(a[3]));
+                    qua = new Quaternion(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]), float.Parse(values[3]));
                     return qua;
                 }
             }
@@ -531,12 +528,12 @@ public static class GameUtils
         // Rewinds so the reader starts at the XML just written.
         stream.Position = 0;
         StreamReader sr = new StreamReader(stream);
-        string name = sr.ReadToEnd();
+        string xml = sr.ReadToEnd();
 
         StreamWriter sw = new StreamWriter(filePath, false);
         // The file holds the comma-joined UTF-16 codes of the XML text, e.g. "<a" becomes "60,97".
         // DeSerializeDecode reverses this.
-        sw.Write(StringToAscii(name));
+        sw.Write(StringToAscii(xml));
         sw.Close();
         sr.Close();
 
@@ -554,11 +551,11 @@ public static class GameUtils
     public static T DeSerializeDecode<T>(string filePath)
     {
         using StreamReader sr = new StreamReader(filePath);
-        string name = sr.ReadToEnd();
+        string codes = sr.ReadToEnd();
 
         // Unlike DeSerialize, errors here propagate: a file not in the comma form makes int.Parse
         // or the XmlSerializer throw.
-        StringReader reader = new StringReader(AsciiToString(name));
+        StringReader reader = new StringReader(AsciiToString(codes));
         XmlSerializer formatter = new XmlSerializer(typeof(T));
         T t = (T)formatter.Deserialize(reader);
         sr.Close();
@@ -604,8 +601,7 @@ public static class GameUtils
         {
             StringReader reader = new StringReader(xml);
             XmlSerializer formatter = new XmlSerializer(typeof(T));
-            T t = (T)formatter.Deserialize(reader);
-            return t;
+            return (T)formatter.Deserialize(reader);
         }
         catch (Exception)
         {
@@ -681,8 +677,7 @@ public static class GameUtils
         int len = srcText.Length / 6;
         for (int i = 0; i <= len - 1; i++)
         {
-            string str = "";
-            str = src.Substring(0, 6).Substring(2);
+            string str = src.Substring(0, 6).Substring(2);
             src = src.Substring(6);
             byte[] bytes = new byte[2];
             bytes[1] = byte.Parse(int.Parse(str.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
