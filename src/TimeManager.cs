@@ -144,9 +144,9 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager>
         
         // New timers merge before removals run, so a timer added and removed in the same step is
         // still dropped. Merged timers get their first update on the next step.
-        foreach(Timer time1 in m_AddList)
+        foreach(Timer added in m_AddList)
         {
-            m_ItemList.Add(time1);
+            m_ItemList.Add(added);
         }
         m_AddList.Clear();
         
@@ -213,14 +213,14 @@ public class Timer : IDisposable
             if(interval > 0)
             {
                 // Catches up on missed ticks. With interval 0.5, startTime 10, delay 0 and time
-                // 11.2, count2 is 2, so a count of 0 means two calls in one update. A counted
+                // 11.2, dueCount is 2, so a count of 0 means two calls in one update. A counted
                 // timer catches up no further than its total.
-                int count2 = Mathf.FloorToInt((float)(time - delay - startTime) / (float)interval);
-                if(total != -1 && count2 > total)
+                int dueCount = Mathf.FloorToInt((time - delay - startTime) / interval);
+                if(total != -1 && dueCount > total)
                 {
-                    count2 = total;
+                    dueCount = total;
                 }
-                for(int i = 0;i < count2 - count;i ++)
+                for(int i = 0;i < dueCount - count;i ++)
                 {
                     if(onCallback != null)
                     {
@@ -229,12 +229,12 @@ public class Timer : IDisposable
                 }
 
                 // Removal is queued in the update of the last tick. A total of -1 never ends.
-                if(count2 >= total && total != -1)
+                if(dueCount >= total && total != -1)
                 {
                     TimeManager.Remove(id);
                 }
 
-                count = count2;
+                count = dueCount;
             }
             else
             {
