@@ -69,8 +69,7 @@ public class Utils
     {
         // Loads the whole file into memory.
         byte[] buffer = File.ReadAllBytes(pathName);
-        uint cr = CRC.CalculateDigest(buffer, 0, (uint) buffer.Length);
-        return cr;
+        return CRC.CalculateDigest(buffer, 0, (uint) buffer.Length);
     }
 
 
@@ -110,8 +109,7 @@ public class Utils
     public static string GetFullNameByPath(string path)
     {
         string[] arr = path.Split('/');
-        string name = arr[arr.Length - 1];
-        return name;
+        return arr[arr.Length - 1];
     }
 
     public static string GetNameByPath(string path, bool isFolder = false)
@@ -128,10 +126,10 @@ public class Utils
         {
             // Drops only the last extension: "x/b.tar.gz" gives "b.tar", and a name without '.'
             // gives an empty result.
-            string[] arr1 = name.Split('.');
-            for (int i = 0; i < arr1.Length - 1; i++)
+            string[] nameParts = name.Split('.');
+            for (int i = 0; i < nameParts.Length - 1; i++)
             {
-                str = str + (i > 0 ? "." : string.Empty) + arr1[i];
+                str = str + (i > 0 ? "." : string.Empty) + nameParts[i];
             }
         }
 
@@ -145,7 +143,6 @@ public class Utils
     public static void SetAssetBundleName(string path, string name)
     {
         string metaPath = path + ".meta";
-        string newBundleName = name;
 
         List<string> lines = File.ReadAllLines(metaPath, Encoding.Default).ToList();
 
@@ -155,7 +152,7 @@ public class Utils
             {
                 // Every matching line is rewritten with the two-space indent of the importer block
                 // in a .meta file.
-                lines[i] = string.Format("  assetBundleName: {0}", newBundleName);
+                lines[i] = string.Format("  assetBundleName: {0}", name);
             }
         }
 
@@ -176,17 +173,16 @@ public class Utils
     {
         string path = Application.persistentDataPath + "/" + name;
 
-        WWW w = null;
         // Reads from inside the Android package, which is not a plain file path.
-        w = new WWW("jar:file://" + Application.dataPath + "!/assets/" + name);
-        bool flag = true;
+        WWW w = new WWW("jar:file://" + Application.dataPath + "!/assets/" + name);
+        bool waiting = true;
         // Spins the calling thread until the request is done.
-        while (flag)
+        while (waiting)
         {
             if (w.isDone)
             {
                 File.WriteAllBytes(path, w.bytes);
-                flag = false;
+                waiting = false;
                 Debug.LogWarning("Copy complete " + name);
                 return true;
             }
