@@ -27,9 +27,9 @@ public class SoundManager : FrameworkManager<SoundManager>
             {
                 // A path that fails to load makes Instantiate return null and throws here. A
                 // prefab without CustomAssetList adds null, which makes GetClip throw.
-                GameObject tempObj = FrameworkManager<ResourceManager>.Instance.Instantiate(path);
-                tempObj.transform.SetParent(gameObject.transform);
-                CustomAssetList list = tempObj.GetComponent<CustomAssetList>();
+                GameObject listObject = FrameworkManager<ResourceManager>.Instance.Instantiate(path);
+                listObject.transform.SetParent(gameObject.transform);
+                CustomAssetList list = listObject.GetComponent<CustomAssetList>();
                 m_List.Add(list);
             }
 
@@ -93,7 +93,7 @@ public class SoundManager : FrameworkManager<SoundManager>
         }
 
         int id = -1;
-        AudioSource tempSource = null;
+        AudioSource source = null;
 
         // A source counts as free when its clip is null, which is how Remove releases it.
         foreach (KeyValuePair<int, AudioSource> pair in m_AudioList)
@@ -101,36 +101,35 @@ public class SoundManager : FrameworkManager<SoundManager>
             if (pair.Value.clip == null)
             {
                 id = pair.Key;
-                tempSource = pair.Value;
+                source = pair.Value;
                 break;
             }
         }
 
-        if (id == -1 && tempSource== null)
+        if (id == -1 && source== null)
         {
             GameObject go = Instantiate(m_TempNode, gameObject.transform, false);
-            tempSource = go.GetComponent<AudioSource>();
+            source = go.GetComponent<AudioSource>();
             // Entries are never removed, so keys run 1, 2, 3 and Count + 1 is always unused. For
             // example, with 3 sources the new one gets id 4.
-            m_AudioList.Add(m_AudioList.Count + 1, tempSource);
+            m_AudioList.Add(m_AudioList.Count + 1, source);
             id = m_AudioList.Count;
         }
 
 
-        tempSource.gameObject.name = name;
-        tempSource.gameObject.transform.position = position;
-        tempSource.clip = clip;
-        tempSource.Play();
-        tempSource.loop = loop;
-        tempSource.volume = volume;
+        source.gameObject.name = name;
+        source.gameObject.transform.position = position;
+        source.clip = clip;
+        source.Play();
+        source.loop = loop;
+        source.volume = volume;
 
-        float time = clip.length;
         if(loop == false)
         {
             // Non-looping sounds free their source after clip.length seconds of TimeManager Normal
             // time, unless it was freed early and another sound has taken it since.
-            TimeManager.Add(time, () => {
-                if (tempSource.clip == clip)
+            TimeManager.Add(clip.length, () => {
+                if (source.clip == clip)
                     Remove(id);
             }, TimeManager.TimeType.Normal);
         }
