@@ -81,9 +81,9 @@ public class CustomFramework : Singleton<CustomFramework>
     // GameLauncher  -------------------------------------------------->
     public void GameLauncherUpdateProcess(GameObject go)
     {
-        GameObject obj = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.OTHER_SHADERSLIST);
+        GameObject shaderList = FrameworkManager<ResourceManager>.Instance.Instantiate(Global.Object.OTHER_SHADERSLIST);
         // DontDestroy keeps the shader list object alive across the scene loads started below.
-        obj.AddComponent<DontDestroy>();
+        shaderList.AddComponent<DontDestroy>();
 
         // 语言为空，弹出语言界面
         if (BundleManager.GetAppConfig(true, false).info.langauge == (BaseData.LanguageType.None.ToString()))

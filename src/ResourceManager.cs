@@ -12,20 +12,19 @@ public class ResourceManager : FrameworkManager<ResourceManager>
 
     public T LoadResource<T>(string path) where T : Object
     {
-        Object temp =  FrameworkManager<BundleManager>.Instance.LoadObject(path, typeof(T));  
         // A null load gives null; an object of another type throws InvalidCastException.
-        return (T)temp;
+        return (T)FrameworkManager<BundleManager>.Instance.LoadObject(path, typeof(T));
     }
 
     public GameObject Instantiate(string path)
     {
-        GameObject temp = LoadResource<GameObject>(path);
+        GameObject prefab = LoadResource<GameObject>(path);
         GameObject obj = null;
         
         // A failed load returns null without instantiating or notifying CustomFramework.
-        if(temp != null)
+        if(prefab != null)
         {
-            obj = Object.Instantiate(temp);
+            obj = Object.Instantiate(prefab);
             Singleton<CustomFramework>.Instance.ResourceManagerInstantiate(obj);
         }
         

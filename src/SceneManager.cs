@@ -68,9 +68,9 @@ public class SceneManager : FrameworkManager<SceneManager>
         sceneList.Add(path);
         if (pathes != null)
         {
-            foreach (string temp in pathes)
+            foreach (string extraPath in pathes)
             {
-                sceneList.Add(temp);
+                sceneList.Add(extraPath);
             }
         }
 
@@ -114,8 +114,7 @@ public class SceneManager : FrameworkManager<SceneManager>
         }
         if (sceneCamera == null)
         {
-            GameObject temp = sceneRoot.transform.Find("@MainCamera").gameObject;
-            sceneCamera = temp.GetComponent<Camera>();
+            sceneCamera = sceneRoot.transform.Find("@MainCamera").gameObject.GetComponent<Camera>();
         }
 
         if (npcRoot == null)
