@@ -73,7 +73,7 @@ namespace ReadWriteCsv
             if (String.IsNullOrEmpty(row.LineText))
                 return false;
             int pos = 0;
-            int rows = 0;
+            int columns = 0;
             while (pos <= row.LineText.Length)
             {
                 string value;
@@ -120,13 +120,13 @@ namespace ReadWriteCsv
                 }
 
                 // Add field to list
-                if (rows < row.Count)
-                    row[rows] = value;
+                if (columns < row.Count)
+                    row[columns] = value;
                 else
                     row.Add(value);
                 // Existing entries are overwritten in place and extras are trimmed below, so one
                 // CsvRow can be reused across reads.
-                rows++;
+                columns++;
 
                 // Eat up to and including next comma
                 while (pos < row.LineText.Length && row.LineText[pos] != ',')
@@ -139,8 +139,8 @@ namespace ReadWriteCsv
                     break;
             }
             // Delete any unused items
-            while (row.Count > rows)
-                row.RemoveAt(rows);
+            while (row.Count > columns)
+                row.RemoveAt(columns);
 
             // Return true if any columns read
             return (row.Count > 0);
