@@ -64,7 +64,7 @@ public class TestDB : MonoBehaviour
         // The bytes and stream built from str3 are never passed to the reader, which reads the
         // file path below instead.
         byte[] data = Encoding.UTF8.GetBytes(str3);
-        var str = new MemoryStream(data);
+        var stream = new MemoryStream(data);
 
       
         using (CsvFileReader reader = new CsvFileReader("D:/Cloud/Work/Unity/MyExamples/BaseFifth/Assets/ThirdParty/CustomDB/TestAAA.csv"))
